@@ -1,0 +1,7 @@
+namespace VisualRadioPlugin.Drivers.Panasonic {
+    public enum SpeedActionType {
+        Left,
+        Stop,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+namespace VisualRadioPlugin.Drivers.Visca {
+
+    public enum ViscaCommandState {
+        Undefined,
+        Accepted,
+        Completed,
+        Error
+    }
+}

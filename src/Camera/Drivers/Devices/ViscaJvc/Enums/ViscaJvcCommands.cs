@@ -1,0 +1,14 @@
+namespace VisualRadioPlugin.Drivers.ViscaJvc {
+
+    public enum ViscaJvcCommands {
+        GetSystemInfo,
+        GetCamStatusMinimum,
+        GetCamStatus,
+        GetPTPosition,
+        SetPTCtrl,
+        ZoomSwitchOperation,
+        SetWebSliderEvent,
+        SetWebButtonEvent,
+        SetWebXYFieldEvent,
+    }
+}

@@ -1,0 +1,17 @@
+using Solrovan.Helpers;
+using System.ComponentModel;
+using VisualRadioPlugin.Converters;
+using VisualRadioPlugin.Properties;
+
+namespace VisualRadioPlugin.Drivers {
+    [TypeConverter(typeof(EnumToDescriptionConverter))]
+    public enum CameraWhiteBalanceType {
+        [LocalizedDescription("Auto", typeof(Resources))] Auto,
+        [Description("High")] High,
+        [Description("Low")] Low,
+        [Description("Indoor")] Indoor,
+        [Description("Outdoor")] Outdoor,
+        [LocalizedDescription("Manual", typeof(Resources))] Manual,
+        [LocalizedDescription("ColorTemperature", typeof(Resources))] ColorTemperature
+    }
+}

@@ -1,0 +1,7 @@
+namespace VisualRadioPlugin.Drivers { 
+    public enum CameraZoomType {
+        Stop,
+        In,
+        Out
+    }
+}

@@ -1,0 +1,7 @@
+namespace VisualRadioPlugin.Drivers {
+
+    public enum SocketProtocol {
+        UDP,
+        TCP
+    }
+}

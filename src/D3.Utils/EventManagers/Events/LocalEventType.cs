@@ -1,0 +1,10 @@
+namespace VisualRadioPlugin.Utils.EventManagers.Events
+{
+    public enum LocalEventType
+    {
+        Info,
+        Request,
+        Done,
+        Failed
+    }
+}

@@ -1,0 +1,12 @@
+namespace VisualRadioPlugin.Utils.EventManagers.Sequences {
+
+    public enum EventSequenceStatus {
+        Waiting,
+        InProgress,
+        Done,
+        Timeout,
+        Failed,
+        Canceled,
+        Disposed
+    }
+}

@@ -1,0 +1,9 @@
+namespace VisualRadioPlugin.BL.Components.Specific.HotKeyActions
+{
+	public enum HotKeyExecutionType
+	{
+		None,
+		Source,
+		FastAction
+	}
+}

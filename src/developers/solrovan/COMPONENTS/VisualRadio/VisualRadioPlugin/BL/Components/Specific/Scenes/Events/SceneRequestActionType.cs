@@ -1,0 +1,9 @@
+namespace VisualRadioPlugin.BL.Components.Specific.Scenes.Events
+{
+    public enum SceneRequestActionType
+    {
+        None,
+        ChangeActiveSource,
+        ChangeDefaultSourceTransitions
+    }
+}

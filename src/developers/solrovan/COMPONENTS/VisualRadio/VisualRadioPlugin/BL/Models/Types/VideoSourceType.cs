@@ -1,0 +1,8 @@
+namespace VisualRadioPlugin.BL.Models.Types
+{
+    public enum VideoSourceType
+    {
+        None,
+        Vmix
+    }
+}
