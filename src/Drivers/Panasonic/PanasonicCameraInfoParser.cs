@@ -55,7 +55,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
             }
 
             var temp = camera_state.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-            var parameter_list = Enum.GetValues(typeof(PanasonicCameraParameterInfoType)).Cast<PanasonicCameraParameterInfoType>().Where(x => x != PanasonicCameraParameterInfoType.Unknown).ToList();
+            var parameter_list = Enum.GetValues(typeof(PanasonicCameraParameterInfoType)).Cast<PanasonicCameraParameterInfoType>().Where(x => x != PanasonicCameraParameterInfoType.Undefined).ToList();
             foreach (var t in temp)
             {
                 for (var i = 0; i < parameter_list.Count; i++)
@@ -85,7 +85,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
             {
                 throw new ArgumentNullException(nameof(line));
             }
-            if (type == PanasonicCameraParameterInfoType.Unknown || !Enum.IsDefined(typeof(PanasonicCameraParameterInfoType), type))
+            if (type == PanasonicCameraParameterInfoType.Undefined || !Enum.IsDefined(typeof(PanasonicCameraParameterInfoType), type))
             {
                 throw new ArgumentOutOfRangeException(nameof(type), type, null);
             }

@@ -1,5 +1,5 @@
 using CommonUtils.Log.Helpers;
-using Digispot.Sys;
+using Solrovan.Sys;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -12,6 +12,8 @@ namespace VisualRadioPlugin.Drivers {
         [Description("Indoor")] Indoor,
         [Description("Outdoor")] Outdoor,
         [LocalizedDescription("Manual", typeof(Resources))] Manual,
-        [LocalizedDescription("ColorTemperature", typeof(Resources))] ColorTemperature
+        [LocalizedDescription("ColorTemperature", typeof(Resources))] ColorTemperature,
+        [Description("3200K")] Preset3200,
+        [Description("6300K")] Preset6300
     }
 }

@@ -2,6 +2,7 @@ namespace VisualRadioPlugin.Drivers {
     public enum CameraZoomType {
         Stop,
         In,
-        Out
+        Out,
+        AbsolutePosition
     }
 }

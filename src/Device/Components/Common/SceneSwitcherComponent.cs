@@ -4,6 +4,7 @@ using VisualRadioPlugin.BL.Models.States.SceneStates;
 using VisualRadioPlugin.Utils;
 using VisualRadioPlugin.Utils.EventManagers;
 using VisualRadioPlugin.Utils.EventManagers.Events;
+using VisualRadioPlugin.BL.Models.Types;
 
 namespace VisualRadioPlugin.BL.Components.Common
 {

@@ -1,7 +1,6 @@
 using System;
-using Digispot.Plugins;
+using Solrovan.Plugins;
 using Newtonsoft.Json;
-using PodCasts.Infrastructure.Domain;
 using PodCasts.Infrastructure.Skylark;
 using PodCasts.Publish;
 using VisualRadioPlugin.BL.Components.Common;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using VisualRadioPlugin.BL.Helpers;
 using VisualRadioPlugin.BL.Models.Configs.DeviceConfigs;
 
 namespace VisualRadioPlugin.Drivers.Visca

@@ -148,7 +148,7 @@ namespace VisualRadioPlugin.Drivers.Canon {
                 case CameraFocusType.Up:
                 case CameraFocusType.Down:
                 case CameraFocusType.Stop: {
-                        if (State.FocusMode == CameraFocusMode.Auto) {
+                        if (State.FocusMode == CameraFocusType.Auto) {
                             return;
                         }
 

@@ -56,7 +56,7 @@ namespace VisualRadioPlugin.Drivers.Sony {
                     break;
 
                 case VISCA_FORMATTING.VISCA_INQUIRY:
-                    if (visca_packet.ViscaCategory == VISCA_CATEGORY.INTERFACE_CONTROL_INQUIRY) {
+                    if (visca_packet.ViscaCategory == VISCA_FORMATTING.VISCA_CATEGORY_INTERFACE) {
                         Bytes.Add(0x01);
                         Bytes.Add(0x20);
                     }

@@ -1,4 +1,5 @@
 using VisualRadioPlugin.Utils;
+using VisualRadioPlugin.BL.Models.Types;
 
 namespace VisualRadioPlugin.BL.Models.Configs.SpecificMixerConfigs
 {

@@ -1,6 +1,7 @@
 using System;
 using VisualRadioPlugin.BL.Models.Configs.SpecificMixerConfigs;
 using VisualRadioPlugin.Utils;
+using VisualRadioPlugin.BL.Models.Types;
 
 namespace VisualRadioPlugin.BL.Models.Configs.SpecificSceneConfigs
 {

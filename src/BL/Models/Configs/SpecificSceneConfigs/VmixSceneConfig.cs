@@ -136,7 +136,7 @@ namespace VisualRadioPlugin.BL.Models.Configs.SpecificSceneConfigs
                     {
                         VideoSourceId = video_source.Config.Id, 
                         Name = video_source.Config.Name,
-                        Type = is_widescot ? SceneSourceType.Videocam : SceneSourceType.Audio,
+                        Type = is_widescot ? SceneSourceType.WideshotPlan : SceneSourceType.ClosePlan,
                     };
                     source.Id = id_provider.GenerateId(source);
                     Config.Sources.Add(source);

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Solrovan.D23CoreComponentBase.Dal.Dto;
 
 namespace VisualRadioPlugin.Drivers.Panasonic
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using CommonUtils.Exceptions;
 using Solrovan.Sys;
 using VisualRadioPlugin.BL.Models.Configs.DeviceConfigs;
-using VisualRadioPlugin.Drivers.ChangeLogger;
 using VisualRadioPlugin.Properties;
 
 namespace VisualRadioPlugin.Drivers.Panasonic
@@ -110,8 +109,8 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 				case CameraFocusType.Auto:
 				case CameraFocusType.Manual:
 					return SetFocusMode(focus_type, token);
-				case CameraFocusType.Near:
-				case CameraFocusType.Far:
+				case CameraFocusType.Up:
+				case CameraFocusType.Down:
 				case CameraFocusType.Stop:
 					return SetFocusPosition(focus_type, token);
 			}

@@ -35,7 +35,7 @@ namespace VisualRadioPlugin.Utils.EventManagers.Sequences
 					}
 					catch (TaskCanceledException)
 					{
-                        if (_earlyCompletion == EarlyCompletionType.WaitForDelay)
+                        if (_earlyCompletion == EarlyCompletionType.NotExecute)
                         {
                             return;
                         }

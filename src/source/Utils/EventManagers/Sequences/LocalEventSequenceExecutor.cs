@@ -64,14 +64,14 @@ namespace VisualRadioPlugin.Utils.EventManagers.Sequences
 
 		public void Start()
 		{
-			if(Status != EventSequenceStatus.Pending)
+			if(Status != EventSequenceStatus.Waiting)
 			{
 				return;
 			}
 
 			lock(_processIncomeLocalEventLock)
 			{
-				if(Status != EventSequenceStatus.Pending)
+				if(Status != EventSequenceStatus.Waiting)
 				{
 					return;
 				}

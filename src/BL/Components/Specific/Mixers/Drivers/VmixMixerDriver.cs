@@ -10,7 +10,6 @@ using VisualRadioPlugin.BL.Models.Configs.SpecificMixerConfigs;
 using VisualRadioPlugin.BL.Models.Configs.SpecificMixerSourceConfigs;
 using VisualRadioPlugin.BL.Models.Configs.SpecificSceneConfigs;
 using VisualRadioPlugin.Utils;
-using VisualRadioPlugin.Utils.Tasks;
 
 namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
 {
@@ -289,7 +288,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                         var result = await HttpGetAsync(client, url_request);
                         return result;
 
-                    case var _ when transition != SourceTransition.Cut && transition <= SourceTransition.JibUp:
+                    case var _ when transition != SourceTransition.Cut && transition <= SourceTransition.VerticalSlideReverse:
                         var set_transition_effect_url_request = $"{vmix_uri}/api/?function=SetTransitionEffect1&value={transition}";
                         var set_effect_result = await HttpGetAsync(client, set_transition_effect_url_request);
                         if (!set_effect_result)

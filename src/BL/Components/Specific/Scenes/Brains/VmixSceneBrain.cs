@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CommonUtils.Json;
 using CommonUtils.ModelProviders;
 using VisualRadioPlugin.BL.Components.Specific.Mixers.Events;
 using VisualRadioPlugin.BL.Models.Configs;

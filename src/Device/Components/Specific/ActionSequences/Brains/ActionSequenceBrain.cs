@@ -157,7 +157,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ActionSequences.Brains
 
             if (sequence_executor.Status != EventSequenceStatus.Done &&
                 sequence_executor.Status != EventSequenceStatus.Failed &&
-                sequence_executor.Status != EventSequenceStatus.Cancelled)
+                sequence_executor.Status != EventSequenceStatus.Canceled)
             {
                 return;
             }

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Collections.Specialized;
-using Digispot.Helpers;
+using Solrovan.Helpers;
 using CommonUtils.Collections;
 using CommonUtils.ModelProviders;
 using Newtonsoft.Json;

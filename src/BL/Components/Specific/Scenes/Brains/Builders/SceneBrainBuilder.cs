@@ -1,6 +1,7 @@
 using VisualRadioPlugin.BL.Models.Configs;
 using VisualRadioPlugin.BL.Models.States.SceneStates;
 using VisualRadioPlugin.Utils.EventManagers;
+using VisualRadioPlugin.BL.Models.Types;
 
 namespace VisualRadioPlugin.BL.Components.Specific.Scenes.Brains.Builders
 {

@@ -42,28 +42,28 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 							return new CanonCameraDriver(
 								config,
 								debug_log,
-								default_timeout_ms: 6000,
+								request_timeout_ms: 6000,
 								update_state_timeout,
 								keep_alive_timeout,
-								controller: new SonyUdpController(config, port: 30000, debug_log));
+								controller: new SonyUdpController(config, request_timeout_ms: 6000, debug_log));
 						}
 						if (config.ProtocolType == CameraProtocolType.PtzOptics)
 						{
 							return new PtzOpticsCameraDriver(
 								config,
 								debug_log,
-								default_timeout_ms: 1000,
+								request_timeout_ms: 1000,
 								update_state_timeout,
 								keep_alive_timeout,
-								controller: new ViscaController(config, default_timeout_ms: 1000, debug_log, SocketProtocol.UDP));
+								controller: new ViscaController(config, request_timeout_ms: 1000, debug_log, SocketProtocol.UDP));
 						}
-						var visca_controller = new ViscaController(config, default_timeout_ms: 1000, debug_log, SocketProtocol.TCP);
+						var visca_controller = new ViscaController(config, request_timeout_ms: 1000, debug_log, SocketProtocol.TCP);
 						if (config.ProtocolType == CameraProtocolType.DataVideo)
 						{
 							return new DataVideoCameraDriver(
 								config,
 								debug_log,
-								default_timeout_ms: 1000,
+								request_timeout_ms: 1000,
 								update_state_timeout,
 								keep_alive_timeout,
 								controller: visca_controller);
@@ -73,7 +73,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 							return new TeleViewCameraDriver(
 								config,
 								debug_log,
-								default_timeout_ms: 1000,
+								request_timeout_ms: 1000,
 								update_state_timeout,
 								keep_alive_timeout,
 								controller: visca_controller);
@@ -81,7 +81,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 						return new ViscaCameraDriver(
 							config,
 							debug_log,
-							default_timeout_ms: 1000,
+							request_timeout_ms: 1000,
 							update_state_timeout,
 							keep_alive_timeout,
 							controller: visca_controller);
@@ -89,7 +89,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 						return new PanasonicCameraDriver(
 							config,
 							debug_log,
-							default_timeout_ms: 1000,
+							request_timeout_ms: 1000,
 							update_state_timeout,
 							keep_alive_timeout,
 							controller: new PanasonicHttpController(config));
@@ -97,7 +97,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 						return new ViscaJvcCameraDriver(
 							config,
 							debug_log,
-							default_timeout_ms: 1000,
+							request_timeout_ms: 1000,
 							update_state_timeout,
 							keep_alive_timeout,
 							controller: new ViscaJvcHttpController(config, debug_log, user_name: "jvc", password: "0000"));
@@ -105,7 +105,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 						return new EmulationCameraDriver(
 							config,
 							debug_log,
-							default_timeout_ms: 1000,
+							request_timeout_ms: 1000,
 							update_state_timeout,
 							keep_alive_timeout);
 					default:

@@ -93,7 +93,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
                 case MixerActionEvent mixer_action_event:
                     var result = await ProcessMixerActionEventRequest(mixer_action_event);
 
-                    var type = result ? LocalEventType.Response : LocalEventType.Fail;
+                    var type = result ? LocalEventType.Done : LocalEventType.Failed;
                     var mixer_action_event_to_return =
                         new MixerActionEvent(this, type, evt.Guid, mixer_action_event.Action, mixer_action_event.EventParams);
 
@@ -109,7 +109,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
                 case GetMixerStateEvent get_mixer_state_event:
                     var state = await ProcessGetMixerStateEventRequest(get_mixer_state_event);
 
-                    var events_type = state != null ? LocalEventType.Response : LocalEventType.Fail;
+                    var events_type = state != null ? LocalEventType.Done : LocalEventType.Failed;
                     var get_mixer_state_event_to_return =
                         new GetMixerStateEvent(this, events_type, evt.Guid, get_mixer_state_event.Config) { Result = state };
 
@@ -163,7 +163,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = new VmixMixerConfig(action_params.Config);
                 return await VmixMixerDriver.GetActiveSourceIdAsync(_httpClient, config);
             default:
@@ -180,7 +180,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
 
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(action_params.Config.ConfigJson);
                 return await VmixMixerDriver.SetActiveSourceRequest(_httpClient,
                     config.VmixUri,
@@ -198,7 +198,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(action_params.Config.ConfigJson);
 
                 return await VmixMixerDriver.SetStreamModeAsync(_httpClient,
@@ -213,7 +213,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(action_params.Config.ConfigJson);
                 return await VmixMixerDriver.SetRecModeAsync(_httpClient,
                     config.VmixUri,
@@ -227,7 +227,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(action_params.Config.ConfigJson);
                 return await VmixMixerDriver.SetSceneGraphicsAsync(_httpClient,
                     config.VmixUri,
@@ -243,7 +243,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(action_params.Config.ConfigJson);
                 return await VmixMixerDriver.SetLowerThirdAsync(_httpClient,
                     config.VmixUri,
@@ -261,7 +261,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(action_params.Config.ConfigJson);
                 return await VmixMixerDriver.SetEmergencyModeAsync(_httpClient,
                     config.VmixUri,
@@ -276,7 +276,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (action_params.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(action_params.Config.ConfigJson);
                 return await VmixMixerDriver.SendFunctionAsync(_httpClient,
                     config.VmixUri,
@@ -294,7 +294,7 @@ public class VmixMixerBrain : ILocalEventSubscriber, IDisposable
     {
         switch (evt.Config.MixerType)
         {
-            case VisualRadioPlugin.BL.Models.Enums.MixerType.Vmix:
+            case VisualRadioPlugin.BL.Models.Types.MixerType.Vmix:
                 var config = VmixMixerJsonConfig.Deserialize(evt.Config.ConfigJson);
                 return await VmixMixerDriver.GetApiState(_httpClient, config.VmixUri);
             default:

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Digispot.Events;
+using Solrovan.Events;
 using VisualRadioPlugin.BL.Components.Common;
 using VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscribers;
 using VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscribers.NotifyPlayer;
@@ -44,7 +44,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners
             _playerNotifyTimer.Elapsed += OnXPlayerTimerNotifyTick;
             _playerNotifyTimer.Start();
 
-            _eventSubscription = EventManager.Connect(this, "MAIN_THREAD");
+            _eventSubscription = Solrovan.Events.EventManager.Connect(this, "MAIN_THREAD");
             ReSubscribeEvents();
         }
 
@@ -91,7 +91,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners
             if (string.IsNullOrEmpty(player_address))
                 return;
 
-            var evt = EventManager.CreateDigiEvent();
+            var evt = Solrovan.Events.EventManager.CreateDigiEvent();
 
             evt.Sender = EventEndPointName;
             evt.Type = "ASK_NOTIFY";
@@ -102,7 +102,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners
             evt.SetValue("NOTIFY_DIRECT", 1);
 
             // заказываем прлеру "уведомлять"
-            EventManager.FireEvent(evt);
+            Solrovan.Events.EventManager.FireEvent(evt);
         }
 
 

@@ -28,7 +28,8 @@ namespace VisualRadioPlugin.Drivers
 		Auto = 0,
 		Manual = 1,
 		IrisPriority  = 2,
-		ShutterPriority = 3
+		ShutterPriority = 3,
+		FullAuto = 4
 	};
 
 	public enum CameraFocusType
@@ -45,7 +46,8 @@ namespace VisualRadioPlugin.Drivers
 		Auto = 0,
 		Manual = 1,
 		Up = 2,
-		Down = 3
+		Down = 3,
+		Set = 4
 	};
 
 	public enum CameraIrisType
@@ -53,7 +55,8 @@ namespace VisualRadioPlugin.Drivers
 		Auto = 0,
 		Manual = 1,
 		Up = 2,
-		Down = 3
+		Down = 3,
+		Set = 4
 	};
 
 	public enum CameraMoveType
@@ -63,7 +66,8 @@ namespace VisualRadioPlugin.Drivers
 		Right = 2,
 		Up = 3,
 		Down = 4,
-		Home = 5
+		Home = 5,
+		AbsolutePosition = 6
 	};
 
 	public enum CameraPowerMode
@@ -77,6 +81,7 @@ namespace VisualRadioPlugin.Drivers
 		Auto = 0,
 		Manual = 1,
 		Up = 2,
-		Down = 3
+		Down = 3,
+		Set = 4
 	};
 }

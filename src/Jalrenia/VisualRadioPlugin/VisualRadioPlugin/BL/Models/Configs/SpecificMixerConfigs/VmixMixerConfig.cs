@@ -4,6 +4,7 @@ using System.Linq;
 using CommonUtils.Collections;
 using VisualRadioPlugin.BL.Models.Configs.SpecificMixerSourceConfigs;
 using VisualRadioPlugin.Utils;
+using VisualRadioPlugin.BL.Models.Types;
 
 namespace VisualRadioPlugin.BL.Models.Configs.SpecificMixerConfigs
 {

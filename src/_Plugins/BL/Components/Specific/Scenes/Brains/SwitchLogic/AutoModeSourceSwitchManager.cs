@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using VisualRadioPlugin.BL.Models.Configs;
 using VisualRadioPlugin.BL.Models.States.DetectorStates;
 using VisualRadioPlugin.BL.Models.States.SceneStates;
-using VisualRadioPlugin.DAL.Configs;
 using VisualRadioPlugin.Utils;
 using VisualRadioPlugin.Utils.Helpers;
 

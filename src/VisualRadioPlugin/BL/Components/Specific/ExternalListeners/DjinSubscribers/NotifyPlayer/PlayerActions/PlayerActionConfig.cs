@@ -31,7 +31,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
             if (IsOverdue) return 0;
 
             int current_timeline = CurrentElem.GetElemPositionMs() + (int)CurrentOffsetFromElemPosition.ElapsedMilliseconds;
-            int planned_timeline = Config.OffsetType == OffsetType.Second ? 
+            int planned_timeline = Config.OffsetType == OffsetType.Seconds ? 
                 Config.OffsetValue * 1000 : 
                 Math.Min(Config.OffsetValue, 100) * CurrentElem.GetElemSizeMs() / 100;
 

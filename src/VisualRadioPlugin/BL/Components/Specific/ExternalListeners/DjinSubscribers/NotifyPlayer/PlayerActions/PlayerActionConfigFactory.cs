@@ -61,7 +61,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
 
 				foreach (var sequence_conf in fulfilled_conditions.SelectMany(x => x.SequenceConfigs))
 				{
-					if (is_overdue && sequence_conf.EarlyCompletionType == EarlyCompletionType.Default)
+					if (is_overdue && sequence_conf.EarlyCompletionType == EarlyCompletionType.NotExecute)
 					{
 						continue;
 					}

@@ -1,7 +1,8 @@
 using System;
 using System.Linq;
 using CommonUtils.Annotations;
-using Digispot.Events;
+using Solrovan;
+using Solrovan.Events;
 using VisualRadioPlugin.BL.Components.Specific.Detectors.Events;
 using VisualRadioPlugin.Utils.EventManagers;
 

@@ -2,7 +2,6 @@ using VisualRadioPlugin.BL.Components.Common.Events;
 using VisualRadioPlugin.BL.Models.States.SceneStates;
 using VisualRadioPlugin.Utils.EventManagers;
 using VisualRadioPlugin.Utils.EventManagers.Events;
-using VisualRadioPlugin.Utils.EventSubscribe;
 
 namespace VisualRadioPlugin.BL.Components.Common
 {

@@ -1,5 +1,4 @@
 using Solrovan.Helpers;
-using Solrovan.Infrastructure.Models.Configs;
 using VisualRadioPlugin.Properties;
 
 namespace VisualRadioPlugin.BL.Models.Configs
