@@ -6,36 +6,23 @@ using System.Windows.Threading;
 using Solrovan;
 using Solrovan.Plugins;
 using VisualRadioPlugin.BL.Components;
-using VisualRadioPlugin.BL.Components.Common.Dtos;
 using VisualRadioPlugin.BL.Components.Common.Events;
-using VisualRadioPlugin.BL.Components.Common.Results.ResultStatuses;
-using VisualRadioPlugin.BL.Components.State;
 using VisualRadioPlugin.BL.Models.Configs;
-using VisualRadioPlugin.BL.Models.JsonConverters;
-using VisualRadioPlugin.BL.Models.Local;
 using VisualRadioPlugin.BL.Models.States.SceneStates;
-using VisualRadioPlugin.BL.Models.Tags;
 using VisualRadioPlugin.Helpers;
-using VisualRadioPlugin.MVVM.Commands;
 using VisualRadioPlugin.Utils;
 using VisualRadioPlugin.Utils.EventManagers;
 using VisualRadioPlugin.Utils.EventManagers.Events;
 using VisualRadioPlugin.ViewModels.ActionBars;
 using VisualRadioPlugin.ViewModels.Scene;
 using VisualRadioPlugin.Views.Dialogs;
-using WpfUtils.MV;
-using WpfUtils.MV.Dialogs.MessageBoxDialog;
-using WpfUtils.MV.Dialogs.SaveFileDialog;
 using WpfUtils.Windows.BaseViewModels;
-using Config;
-using Solrovan.Controls.Commands;
-using Solrovan.Localization;
-using Solrovan.Models;
 using VisualRadioPlugin.BL.Components.Common;
 using VisualRadioPlugin.BL.Models;
 using VisualRadioPlugin.BL.Models.States;
 using VisualRadioPlugin.ViewModels.ResourceManagers;
 using VisualRadioPlugin.Views;
+using VisualRadioPlugin.BL.Models.Types;
 
 namespace VisualRadioPlugin.ViewModels
 {
@@ -71,7 +58,7 @@ namespace VisualRadioPlugin.ViewModels
         public MainPluginViewModel( IPluginSite environment )
         {
             this._environment = environment;
-            IValueContainer main_plugin_settings_container = ( (IPluginSitePersist) environment ).GetSettingsNode( SettingsScope.PerUser );
+            IValueContainer main_plugin_settings_container = ( (IPluginSitePersist) environment ).GetSettingsNode( SettingsScope.User );
             this.InitSettingsNode( main_plugin_settings_container );
             this.MainComponent = new VisualRadioComponent( environment );
             this._uiDispatcher = Dispatcher.CurrentDispatcher;
@@ -160,7 +147,7 @@ namespace VisualRadioPlugin.ViewModels
 
         private VmixSceneViewModel BuildSceneViewModel( ILocalEventManager event_manager, SceneFullConfig scene_config, SceneState scene_state, Dispatcher ui_dispatcher )
         {
-            if ( scene_config.MixerConfig.MixerType == VisualRadioMixerType.Vmix )
+            if ( scene_config.MixerConfig.MixerType == MixerType.Vmix )
             {
                 return new VmixSceneViewModel( event_manager, this.MainComponent.ConfigRepository, this.MainComponent.PodCastService, scene_config, scene_state, ui_dispatcher )
                 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using Solrovan.Actions;
 using Solrovan.Plugins;
-using DJinUtils;
 using VisualRadioPlugin.ViewModels;
 
 namespace VisualRadioPlugin

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Threading;
 using CommonUtils.Helpers;
-using CommonUtils.ViewModels.BaseViewModels.TabViewModels.SettingsTab;
 using PodCasts.Publish;
 using VisualRadioPlugin.BL.Components.Common;
 using VisualRadioPlugin.BL.Components.Specific.Scenes.Events;

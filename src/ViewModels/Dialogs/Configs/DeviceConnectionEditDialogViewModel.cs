@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using WpfUtils.Notifiers;
 using WpfUtils.Windows.BaseViewModels.Dialogs;
-using VisualRadioPlugin.Annotations;
 using VisualRadioPlugin.BL.Components.Specific.Devices.Utils;
 using VisualRadioPlugin.BL.Models.Configs.DeviceConfigs;
 using VisualRadioPlugin.Drivers;
@@ -360,7 +359,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.Configs
         {
             base.Dispose(disposing);
 
-            if (disposing)
+            if (!disposing)
             {
                 return;
             }

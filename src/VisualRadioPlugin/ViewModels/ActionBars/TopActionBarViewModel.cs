@@ -188,7 +188,7 @@ namespace VisualRadioPlugin.ViewModels.ActionBars
 
                 ConfigRepository.StorePluginConfig(vm.Model);
 
-                int? new_active_scene_id = ConfigComponent?.SceneConfig?.Id;
+                int? new_active_scene_id = ConfigRepository.GetActiveSceneId();
                 if (new_active_scene_id == null)
                 {
                     return;
@@ -242,7 +242,9 @@ namespace VisualRadioPlugin.ViewModels.ActionBars
             SceneInfoModel active_scene_info_model = SceneInfos?.FirstOrDefault(x => x.Id == active_scene_id);
             if (active_scene_info_model != null)
             {
+                _sendChangeSceneEventOnChangeEnabled = false;
                 SelectedSceneInfo = active_scene_info_model;
+                _sendChangeSceneEventOnChangeEnabled = true;
             }
 
             _sceneState = evt.SceneState;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using CommonUtils.ModelProviders;
-using Microsoft.Expression.Interactivity.Core;
 using VisualRadioPlugin.BL.Models.Configs;
 using VisualRadioPlugin.BL.Models.Configs.DeviceConfigs;
 using VisualRadioPlugin.Properties;
@@ -44,7 +43,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.Scenes
       WindowTitle = string.Format( Resources.SceneSourceTitle
                                    , mode_string );
 
-      AddCameraPresetCommand      = new ActionCommand( AddCameraPreset );
+      AddCameraPresetCommand      = new RelayCommand( AddCameraPreset );
       EditCameraPresetCommand     = new RelayCommand( EditCameraPreset    , CanEditCameraPreset );
       DeleteCameraPresetCommand   = new RelayCommand( DeleteCameraPreset  , CanDeleteCameraPreset );
       AddLowerThirdTextCommand    = new RelayCommand( AddLowerThirdText    );

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using WpfUtils.Controls;
 
 namespace VisualRadioPlugin.Views.Dialogs.CommonDialogs.Common.MergeViews
 {

@@ -307,7 +307,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs
 
 			var available_sources = SelectedMixerConfig.Sources.Where(vs => SelectedItem.Sources.All(ss => ss.VideoSourceId != vs.Id)).ToList();
 			var scene_source = new SceneSourceConfig();
-			var dialog_vm = new SceneSourceEditorDialogViewModel(EditorDialogMode.New, scene_source, available_sources, PluginConfig.Detectors, PluginConfig.Devices);
+			var dialog_vm = new SceneSourceEditorDialogViewModel(EditorDialogMode.Add, scene_source, available_sources, PluginConfig.Detectors, PluginConfig.Devices);
 			var result = VisualRadioDialogManager.ShowDialog(dialog_vm, CurrentWindow, false);
 
 			if (result != true)

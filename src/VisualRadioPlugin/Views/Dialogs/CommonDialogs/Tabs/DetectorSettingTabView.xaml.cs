@@ -1,7 +1,4 @@
 using System.Windows.Controls;
-using CommonUtils.UtilityServices;
-using VisualRadioPlugin.Views.CustomWpfElements.PropertyGrids;
-using WpfUtils.UtilityServices;
 
 namespace VisualRadioPlugin.Views.Dialogs.CommonDialogs.Tabs
 {

@@ -28,7 +28,7 @@ namespace VisualRadioPlugin.Views.Dialogs.CommonDialogs.Tabs.ExternalViews.Dialo
             if (value is ExternalConditionType)
             {
                 var type = (ExternalConditionType)value;
-                return type == ExternalConditionType.Element ? Visibility.Visible : Visibility.Collapsed;
+                return type == ExternalConditionType.AnyElement ? Visibility.Visible : Visibility.Collapsed;
             }
             return Visibility.Collapsed;
         }

@@ -115,7 +115,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Common.MergeViews
         }
 
 
-        public MergeItemViewModel(TModel new_model, List<TModel> old_models, TModel selected_old_model)
+        public MergeItemViewModel(TModel new_model, List<TModel> old_models, TModel selected_old_model = null)
         {
             OldModels = old_models.BuildListWithFirstNullItem();
             SelectedOldModel = selected_old_model;

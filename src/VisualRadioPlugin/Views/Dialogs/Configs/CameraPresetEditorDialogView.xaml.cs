@@ -1,0 +1,10 @@
+namespace VisualRadioPlugin.Views.Dialogs.Configs
+{
+    public partial class CameraPresetEditorDialogView
+    {
+        public CameraPresetEditorDialogView()
+        {
+            InitializeComponent();
+        }
+    }
+}

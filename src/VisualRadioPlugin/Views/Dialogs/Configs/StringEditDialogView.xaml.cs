@@ -1,0 +1,10 @@
+namespace VisualRadioPlugin.Views.Dialogs.Configs
+{
+    public partial class StringEditDialogView
+    {
+        public StringEditDialogView()
+        {
+            InitializeComponent();
+        }
+    }
+}
