@@ -33,9 +33,14 @@ namespace VisualRadioPlugin.Tests
         /// <summary>Calls a private member, as the code behind a licence gate is reached.</summary>
         protected static object CallPrivate(object target, string name, params object[] args)
         {
-            var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                               .First(x => x.Name == name && x.GetParameters().Length == args.Length);
-            return method.Invoke(target, args);
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var method = type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
+                                 .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+                if (method != null)
+                    return method.Invoke(target, args);
+            }
+            throw new MissingMethodException(target.GetType().Name, name);
         }
     }
 
