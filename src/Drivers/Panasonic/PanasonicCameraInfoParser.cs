@@ -54,7 +54,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
                 throw new ArgumentNullException(nameof(camera_state));
             }
 
-            var temp = camera_state.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var temp = camera_state.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             var parameter_list = Enum.GetValues(typeof(PanasonicCameraParameterInfoType)).Cast<PanasonicCameraParameterInfoType>().Where(x => x != PanasonicCameraParameterInfoType.Undefined).ToList();
             foreach (var t in temp)
             {

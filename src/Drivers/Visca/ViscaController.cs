@@ -75,6 +75,7 @@ public class ViscaController : ICameraController<ViscaPacket, ViscaPacket>, IDis
 
 		lock (_syncObj) {
 			_responsePacketAggregator.Clear ();
+			_autoEvent.Reset ();
 
 			if (!CheckConnection ()) {
 				return Task.FromException<ViscaPacket> (new Exception ("Can't connect."));
@@ -86,7 +87,6 @@ public class ViscaController : ICameraController<ViscaPacket, ViscaPacket>, IDis
 				return Task.FromException<ViscaPacket> (new Exception ("Can't send command."));
 			}
 
-			_autoEvent.Reset ();
 			if (!_autoEvent.WaitOne (_requestTimeoutMs)) {
 				_socketClient.OnErrorMessage -= OnErrorMessage;
 				_socketClient.OnReceiveData -= OnReceiveData;

@@ -113,6 +113,7 @@ namespace VisualRadioPlugin.Drivers.Sony {
 
             lock (_syncObj) {
                 _responsePacketAggregator.Clear();
+                _autoEvent.Reset();
                 // Check connection
                 if (!CheckConnection()) {
                     return Task.FromException<ViscaPacket>(new Exception("Can't connect."));
@@ -128,7 +129,6 @@ namespace VisualRadioPlugin.Drivers.Sony {
                     return Task.FromException<ViscaPacket>(new Exception("Can't send command."));
                 }
 
-                _autoEvent.Reset();
                 // Waiting for camera reaction
                 if (!_autoEvent.WaitOne(_requestTimeoutMs * 5)) {
                     // Cancellation token
