@@ -36,12 +36,24 @@ namespace VisualRadioPlugin.Tests
             Config.Detectors.Add(new DetectorConfig { Id = GUEST_MIC, Name = "Guest mic", SignalDetectorPluginId = "mic-guest" });
 
             var scene = new SceneConfig { Id = SCENE_ID, Name = "Studio", MixerId = 1 }.SetDefaultValues();
-            scene.Sources.Add(new SceneSourceConfig { Id = WIDE_SOURCE, Name = "Wide", VideoSourceId = WIDESHOT, Type = SceneSourceType.WideshotPlan });
-            var host = new SceneSourceConfig { Id = HOST_SOURCE, Name = "Host", VideoSourceId = HOST, Type = SceneSourceType.ClosePlan };
+            (scene.MinSwitchViewTime, scene.DetectorActivateDelay, scene.DetectorDeactivateDelay) = (100, 50, 100);
+            (scene.WideshotViewRetentionTimes, scene.CloseViewRetentionTimes) = (new List<int> { 300 }, new List<int> { 300 });
+            scene.TransitionConfig = new SceneSourceTransitionConfig
+            {
+                SceneLoadAction = SceneSourceTransitionAction.SetTransitions2,
+                Transition1 = new SourceTransitionConfig { Type = SourceTransition.Fade, Duration = 700 }
+            };
+            // camera 7 shows the wideshot and the host, camera 8 the guest
+            scene.Sources.Add(new SceneSourceConfig { Id = WIDE_SOURCE, Name = "Wide", VideoSourceId = WIDESHOT, Type = SceneSourceType.WideshotPlan,
+                                                      DeviceId = 7, DeviceDefaultPresetId = 71 });
+            var host = new SceneSourceConfig { Id = HOST_SOURCE, Name = "Host", VideoSourceId = HOST, Type = SceneSourceType.ClosePlan,
+                                               DeviceId = 7, DeviceDefaultPresetId = 72 };
+            host.DevicePresets.Add(new DevicePreset { PresetId = 72, ActivateLogicType = DevicePresetActivateLogicType.WithCurrentSceneSource });
             host.DetectorIds.Add(HOST_MIC);
             host.LowerThirdTexts.Add("Anna Host");
             scene.Sources.Add(host);
-            var guest = new SceneSourceConfig { Id = GUEST_SOURCE, Name = "Guest", VideoSourceId = GUEST, Type = SceneSourceType.ClosePlan };
+            var guest = new SceneSourceConfig { Id = GUEST_SOURCE, Name = "Guest", VideoSourceId = GUEST, Type = SceneSourceType.ClosePlan,
+                                                DeviceId = 8, DeviceDefaultPresetId = 81 };
             guest.DetectorIds.Add(GUEST_MIC);
             scene.Sources.Add(guest);
             scene.ConfigJson = JsonConvert.SerializeObject(new VmixSceneJsonConfig
