@@ -117,13 +117,13 @@ namespace VisualRadioPlugin.BL.Components.Specific.ActionSequences.Brains
                     };
 
                 PluginLog.LogDebug($"ActionSequence '{queue_item.Config.Name}' (id {queue_item.Config.Id}) started");
-                event_executor.Start();
                 event_executor.PropertyChanged += SequenceExecutorOnStatusChanges;
 
                 lock (_eventExecutorsLock)
                 {
                     _eventExecutors.Add(event_executor);
                 }
+                event_executor.Start();
             }
             catch (Exception e)
             {
@@ -157,7 +157,8 @@ namespace VisualRadioPlugin.BL.Components.Specific.ActionSequences.Brains
 
             if (sequence_executor.Status != EventSequenceStatus.Done &&
                 sequence_executor.Status != EventSequenceStatus.Failed &&
-                sequence_executor.Status != EventSequenceStatus.Canceled)
+                sequence_executor.Status != EventSequenceStatus.Canceled &&
+                sequence_executor.Status != EventSequenceStatus.Timeout)
             {
                 return;
             }

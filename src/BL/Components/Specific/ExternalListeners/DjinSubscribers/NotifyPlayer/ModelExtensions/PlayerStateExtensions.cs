@@ -39,7 +39,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
 
                 if (string.IsNullOrEmpty(schedule_folder_path)) continue;
 
-                UpdatePlayerElemFromSchedule(schedule_folder_path, all_exist_playing_elems);
+                UpdatePlayerElemFromSchedule(schedule_folder_path, group.ToList());
             }
         }
 
