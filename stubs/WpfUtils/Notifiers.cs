@@ -168,8 +168,6 @@ namespace WpfUtils.CustomControls.Xceed
 
         public List<CheckItem> Items { get; }
 
-        public string Text => string.Join(", ", Items.Where(x => x.IsChecked).Select(x => x.Item.Name));
-
         public CheckComboBoxViewModel(IEnumerable<T> items, ObservableCollection<int> selected_ids)
         {
             _selectedIds = selected_ids;
@@ -180,7 +178,6 @@ namespace WpfUtils.CustomControls.Xceed
         {
             if (item.IsChecked && !_selectedIds.Contains(item.Item.Id)) _selectedIds.Add(item.Item.Id);
             if (!item.IsChecked) _selectedIds.Remove(item.Item.Id);
-            OnPropertyChanged(nameof(Text));
         }
     }
 }

@@ -27,17 +27,6 @@ namespace VisualRadioPlugin.Tests
     {
         private const byte ZOOM = 0x47, FOCUS = 0x48;
 
-        private static bool Eventually(Func<bool> condition, int timeout_ms = 5000)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.ElapsedMilliseconds > timeout_ms) return false;
-                Thread.Sleep(20);
-            }
-            return true;
-        }
-
         private static DeviceConfig Device(CameraProtocolType protocol, int port, int camera_id = 1)
         {
             var config = new DeviceConfig { Id = 7, Name = protocol.ToString(), ProtocolType = protocol, IpAddress = "127.0.0.1", ErrorLog = true };

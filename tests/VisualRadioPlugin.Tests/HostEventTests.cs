@@ -223,7 +223,7 @@ namespace VisualRadioPlugin.Tests
             _recorder.WaitFor<DeviceSetPresetEvent>(x => x.Type == LocalEventType.Done && (x.DeviceId, x.PresetId) == (7, 71));
             var command = _recorder.WaitFor<MixerActionEvent>(x => x.Action == MixerActionType.CustomCommand);
             await (Task)CallPrivate(mixer, "IncomeEventProcessorHandler", command);
-            Assert.True(SpinWait(() => RunningSequences() == 0));
+            Assert.True(Eventually(() => RunningSequences() == 0));
             Assert.Equal("News at Nine", _studio.Vmix.Inputs[Studio.TITLES - 1].Texts[0]);
         }
 
@@ -235,7 +235,7 @@ namespace VisualRadioPlugin.Tests
             var graphics = _recorder.WaitFor<SceneStateChangeEvent>(x => x.Type == LocalEventType.Request);
             _eventManager.FireEvent(new SceneStateChangeEvent(this, LocalEventType.Failed, graphics.Guid, graphics.PropName, graphics.Value));
 
-            Assert.True(SpinWait(() => RunningSequences() == 0));
+            Assert.True(Eventually(() => RunningSequences() == 0));
             Assert.False(_recorder.Saw<DeviceSetPresetEvent>(timeout_ms: 300));
         }
 
@@ -246,7 +246,7 @@ namespace VisualRadioPlugin.Tests
             _recorder.WaitFor<SceneStateChangeEvent>(x => x.Type == LocalEventType.Request);
             Assert.Equal(1, RunningSequences());
 
-            Assert.True(SpinWait(() => RunningSequences() == 0, 7000));   // 5 s without a reply
+            Assert.True(Eventually(() => RunningSequences() == 0, 7000));   // 5 s without a reply
             Assert.False(_recorder.Saw<DeviceSetPresetEvent>(timeout_ms: 100));
         }
 
@@ -258,8 +258,5 @@ namespace VisualRadioPlugin.Tests
 
             Assert.False(states.TryTake(out _, 500));
         }
-
-        private static bool SpinWait(Func<bool> condition, int timeout_ms = 3000) =>
-            System.Threading.SpinWait.SpinUntil(condition, timeout_ms);
     }
 }

@@ -69,17 +69,6 @@ namespace VisualRadioPlugin.Tests
 
         private BaseSceneBrain Brain => _sceneComponent.SceneBrain;
 
-        private static bool Eventually(Func<bool> condition, int timeout_ms = 5000)
-        {
-            var deadline = DateTime.UtcNow.AddMilliseconds(timeout_ms);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > deadline) return false;
-                System.Threading.Thread.Sleep(10);
-            }
-            return true;
-        }
-
         [Fact]
         public void LoadedSceneMovesCamerasAndSetsTheTransition()
         {

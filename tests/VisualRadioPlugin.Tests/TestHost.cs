@@ -30,6 +30,12 @@ namespace VisualRadioPlugin.Tests
             try { Directory.Delete(SystemPath, true); } catch (IOException) { }
         }
 
+        /// <summary>Waits, a bounded time, for a state that the code reaches on its own threads.</summary>
+        protected static bool Eventually(Func<bool> condition, int timeout_ms = 5000)
+        {
+            return SpinWait.SpinUntil(condition, timeout_ms);
+        }
+
         /// <summary>Calls a private member, as the code behind a licence gate is reached.</summary>
         protected static object CallPrivate(object target, string name, params object[] args)
         {
