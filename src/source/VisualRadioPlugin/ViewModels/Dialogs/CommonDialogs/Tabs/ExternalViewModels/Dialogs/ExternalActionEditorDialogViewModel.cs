@@ -16,7 +16,6 @@ using CommonUtils.Collections;
 using WpfUtils.Notifiers;
 using WpfUtils.Windows.BaseViewModels.Dialogs;
 using VisualRadioPlugin.Properties;
-using VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscribers.NotifyPlayer;
 
 namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.ExternalViewModels.Dialogs
 {
@@ -137,7 +136,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.ExternalViewMo
                 Name = "TestExecute",
                 SimpleActions = new TrulyObservableCollection<SimpleActionConfig>(Items)
             };
-            _eventManager.FireEvent(new ExecuteSpecificActionSequenceEvent(this, LocalEventType.Request, action_sequence, new ActionStateParams()));
+            _eventManager.FireEvent(new ExecuteSpecificActionSequenceEvent(this, LocalEventType.Request, action_sequence, null));
         }
 
         /// <summary>
