@@ -184,6 +184,13 @@ namespace VisualRadioPlugin.Tests
                 // the camera is moved, then its position is saved as a preset
                 var moved = Preset(protocol == CameraProtocolType.Panasonic);
                 ApplyDirectly(Device(protocol, port), moved);
+                Func<bool> camera_holds_it = protocol switch
+                {
+                    CameraProtocolType.Panasonic => () => panasonic.Value("aPC") == "12340567" && panasonic.Value("axz") == "890" && panasonic.Value("axf") == "345",
+                    CameraProtocolType.ViscaJvc => () => (jvc.Pan, jvc.Tilt, jvc.Zoom) == (0x1234, 0x0567, 0x0890),
+                    _ => () => (visca.Pan, visca.Tilt, visca.Value(ZOOM), visca.Value(FOCUS)) == (0x1234, 0x0567, 0x0890, 0x0345)
+                };
+                Assert.True(Eventually(camera_holds_it));
                 var saved = SaveFromCamera(Device(protocol, port), protocol == CameraProtocolType.Panasonic ? new PanasonicCameraPreset() : new ViscaCameraPreset());
                 Assert.Equal((moved.PanPosition, moved.TiltPosition, moved.ZoomPosition, moved.FocusAuto, moved.FocusPosition),
                              (saved.PanPosition, saved.TiltPosition, saved.ZoomPosition, saved.FocusAuto, protocol == CameraProtocolType.ViscaJvc ? moved.FocusPosition : saved.FocusPosition));
