@@ -6,8 +6,6 @@ namespace Solrovan.Plugins
 {
     public abstract class BaseWpfPlugin
     {
-        public string Id { get; }
-
         public string Title { get; }
 
         protected abstract Func<UserControl> ViewFactory { get; }
@@ -16,7 +14,6 @@ namespace Solrovan.Plugins
 
         protected BaseWpfPlugin(string id, string title)
         {
-            Id = id;
             Title = title;
         }
 

@@ -52,14 +52,11 @@ namespace Solrovan
 
         public string ContainerName { get; }
 
-        public string Title { get; }
-
         public IEnumerable Values => _values;
 
         public ValueContainer(string name, string title)
         {
             ContainerName = name;
-            Title = title;
         }
 
         public object GetValue(string name)
