@@ -162,17 +162,18 @@ namespace VisualRadioPlugin.Tests
 
         [Theory]
         [InlineData(CameraProtocolType.Visca)]
+        [InlineData(CameraProtocolType.DataVideo)]
         [InlineData(CameraProtocolType.Canon)]
         [InlineData(CameraProtocolType.Panasonic)]
         [InlineData(CameraProtocolType.ViscaJvc)]
         public void ConnectionCheckAndReadBack(CameraProtocolType protocol)
         {
-            var visca = new ViscaCamera(protocol == CameraProtocolType.Canon ? 5 : 4);
+            var visca = new ViscaCamera(protocol == CameraProtocolType.Canon || protocol == CameraProtocolType.DataVideo ? 5 : 4);
             using var panasonic = protocol == CameraProtocolType.Panasonic ? new PanasonicCamera(0) : null;
             using var jvc = protocol == CameraProtocolType.ViscaJvc ? new JvcCamera(0, "jvc", "0000") : null;
             var (port, stop) = protocol switch
             {
-                CameraProtocolType.Visca => visca.ServeTcp(0),
+                CameraProtocolType.Visca or CameraProtocolType.DataVideo => visca.ServeTcp(0),
                 CameraProtocolType.Canon => visca.ServeUdp(0, true),
                 CameraProtocolType.Panasonic => (panasonic.Port, null),
                 _ => (jvc.Port, (IDisposable)null)
@@ -196,7 +197,7 @@ namespace VisualRadioPlugin.Tests
                              (saved.PanPosition, saved.TiltPosition, saved.ZoomPosition, saved.FocusAuto, protocol == CameraProtocolType.ViscaJvc ? moved.FocusPosition : saved.FocusPosition));
             }
 
-            var nothing = protocol == CameraProtocolType.Canon || protocol == CameraProtocolType.Visca ? ViscaCamera.FreeUdpPort() : VmixStandIn.FreePort();
+            var nothing = protocol is CameraProtocolType.Canon or CameraProtocolType.Visca or CameraProtocolType.DataVideo ? ViscaCamera.FreeUdpPort() : VmixStandIn.FreePort();
             Assert.NotEqual(true, ConnectionCheck(Device(protocol, nothing)));
         }
 
