@@ -228,6 +228,19 @@ namespace VisualRadioPlugin.Tests
         }
 
         [Fact]
+        public async Task CustomCommandRunsForAnElementInNoSchedule()
+        {
+            var config = Sequence(32, Step(SimpleActionType.SendCustomVmixCommand,
+                new SendCustomVmixCommandSimpleActionParams { MixerId = 1, CommandUri = "SetText&input=Titles&selectedindex=0&value=%C.Title%" }));
+            using var mixer = new VmixMixerBrain(_eventManager);
+            Execute(config, new ActionStateParams(new PlayerElem(0, "", 701, MediaType.Undefined, "Jingle", "Station", 10, 50), null));
+
+            var command = _recorder.WaitFor<MixerActionEvent>(x => x.Action == MixerActionType.CustomCommand);
+            await (Task)CallPrivate(mixer, "IncomeEventProcessorHandler", command);
+            Assert.Equal("%C.Title%", _studio.Vmix.Inputs[Studio.TITLES - 1].Texts[0]);   // no schedule attributes to replace it with
+        }
+
+        [Fact]
         public void FailedStepStopsTheSequence()
         {
             Execute(_repository.CachedConfig.ActionSequences.Single(), new ActionStateParams());

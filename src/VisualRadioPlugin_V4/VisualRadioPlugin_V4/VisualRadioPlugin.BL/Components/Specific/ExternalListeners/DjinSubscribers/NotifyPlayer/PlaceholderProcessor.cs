@@ -55,7 +55,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
                                                               [CanBeNull] PlayerElem elem,
                                                               string position)
         {
-            if (elem == null)
+            if (elem?.ScheduleElemInfo == null)
                 return text;
 
             foreach (var pair in elem.ScheduleElemInfo.ElemRegularAttribs)
