@@ -168,7 +168,7 @@ namespace VisualRadioPlugin.Tests
         [InlineData(CameraProtocolType.ViscaJvc)]
         public void ConnectionCheckAndReadBack(CameraProtocolType protocol)
         {
-            var visca = new ViscaCamera(protocol == CameraProtocolType.Canon || protocol == CameraProtocolType.DataVideo ? 5 : 4);
+            var visca = new ViscaCamera(protocol is CameraProtocolType.Canon or CameraProtocolType.DataVideo ? 5 : 4);
             using var panasonic = protocol == CameraProtocolType.Panasonic ? new PanasonicCamera(0) : null;
             using var jvc = protocol == CameraProtocolType.ViscaJvc ? new JvcCamera(0, "jvc", "0000") : null;
             var (port, stop) = protocol switch
