@@ -185,6 +185,10 @@ namespace VisualRadioPlugin.Tests
                 Assert.True(player.Received.TryTake(out var ask, 2000));
                 Assert.Equal(("ASK_NOTIFY", ExternalListenerComponent.EVENT_END_POINT_NAME, PLAYER), (ask.Type, ask.Sender, ask.Receiver));
                 Assert.Equal(("*", 20000, 1), ((string)ask.GetValue("NOTIFY_NAME"), (int)ask.GetValue("NOTIFY_MS"), (int)ask.GetValue("NOTIFY_DIRECT")));
+
+                var timer = (System.Timers.Timer)typeof(ExternalListenerComponent).GetField("_playerNotifyTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_listener);
+                _listener.Dispose();
+                Assert.False(timer.Enabled);   // no more asking once the plug-in is gone
             }
             finally
             {

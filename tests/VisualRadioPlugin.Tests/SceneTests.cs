@@ -124,6 +124,10 @@ namespace VisualRadioPlugin.Tests
         [Fact]
         public void MicrophonesSwitchTheSourceInAutoMode()
         {
+            // the wideshot hears the host's microphone too, and ranks higher: still the host is the close plan
+            var wide = _repository.CachedConfig.Scenes.Single().Sources.Single(x => x.Id == Studio.WIDE_SOURCE);
+            wide.Priority = SceneSourcePriority.High;
+            wide.DetectorIds.Add(Studio.HOST_MIC);
             LoadScene(auto_mode: true);
             var brain = Brain;
             var state = _stateComponent.SceneState;

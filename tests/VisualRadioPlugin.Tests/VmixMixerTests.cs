@@ -78,10 +78,10 @@ namespace VisualRadioPlugin.Tests
 
             _studio.Vmix.Calls.Clear();
             var lower_third = await Request(MixerActionType.PlayLowerThird,
-                new PlayLowerThirdParams(_studio.Mixer, Studio.TITLES, 2, new[] { "Anna Host", "Presenter" }, true));
+                new PlayLowerThirdParams(_studio.Mixer, Studio.TITLES, 2, new[] { "Anna Host", "Q&A #1 + more" }, true));
             Assert.Equal(LocalEventType.Done, lower_third.Type);
             Assert.Equal(new[] { "settext:Titles", "settext:Titles", "OverlayInput2:Titles" }, _studio.Vmix.Calls);
-            Assert.Equal(new[] { "Anna Host", "Presenter" }, _studio.Vmix.Inputs[Studio.TITLES - 1].Texts.Values);
+            Assert.Equal(new[] { "Anna Host", "Q&A #1 + more" }, _studio.Vmix.Inputs[Studio.TITLES - 1].Texts.Values);
             Assert.Equal(Studio.TITLES, _studio.Vmix.Overlays[2]);
 
             var emergency = await Request(MixerActionType.SetEmergencyMode, new SetEmergencyModeParams(_studio.Mixer, _studio.Mixer.SplashScreenConfig));

@@ -300,10 +300,10 @@ namespace VisualRadioPlugin.BL.Models.Configs
             src.LowerThirdTexts.ForEach(x => dst.LowerThirdTexts.Add(x));
             dst.DetectorIds.Clear();
             src.DetectorIds.ForEach(x => dst.DetectorIds.Add(x));
-            dst.DeviceId = src.DeviceId;
             dst.DeviceIdModel = src.DeviceIdModel;
-            dst.DeviceDefaultPresetId = src.DeviceDefaultPresetId;
+            dst.DeviceId = src.DeviceId;
             dst.DeviceDefaultPresetIdModel = src.DeviceDefaultPresetIdModel;
+            dst.DeviceDefaultPresetId = src.DeviceDefaultPresetId;
             dst.DevicePresets.Clear();
             foreach (var device_preset in src.DevicePresets)
             {

@@ -29,7 +29,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.HotKeyActions
                 var source_actions = Enumerable.Range(1, 10).Select(index => new HotKeyAction(settings_node, HotKeyExecutionType.Source, index, EventManager.FireEvent));
                 var fast_actions = Enumerable.Range(1, 10).Select(index => new HotKeyAction(settings_node, HotKeyExecutionType.FastAction, index, EventManager.FireEvent));
 
-                return source_actions.Union(fast_actions);
+                return source_actions.Union(fast_actions).ToList();
             }
             catch(Exception ex)
             {

@@ -78,6 +78,8 @@ namespace VisualRadioPlugin.BL.Models.Configs
 
                 if (_sources != null)
                     _sources.CollectionChanged += _sourcesOnCollectionChanged;
+
+                OnPropertyChanged();
             }
         }
     }

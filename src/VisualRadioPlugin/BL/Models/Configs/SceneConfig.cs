@@ -178,7 +178,7 @@ namespace VisualRadioPlugin.BL.Models.Configs
             }
         }
         
-        [JsonProperty(PropertyName = "wideshotViewRetentionTimes", DefaultValueHandling = DefaultValueHandling.Populate)]
+        [JsonProperty(PropertyName = "wideshotViewRetentionTimes")]
         public IReadOnlyList<int> WideshotViewRetentionTimes
         {
             get => _wideshotViewRetentionTimes;
@@ -206,7 +206,7 @@ namespace VisualRadioPlugin.BL.Models.Configs
             }
         }
         
-        [JsonProperty(PropertyName = "closeViewRetentionTimes", DefaultValueHandling = DefaultValueHandling.Populate)]
+        [JsonProperty(PropertyName = "closeViewRetentionTimes")]
         public IReadOnlyList<int> CloseViewRetentionTimes
         {
             get => _closeViewRetentionTimes;

@@ -193,6 +193,7 @@ namespace VisualRadioPlugin.Utils.Helpers.ModelHelpers
                 await UnsafeExecuteQuery(connection, query_text, parameters, transaction);
                 var insert_id = await GetLastIdentity(connection, table_name, transaction);
                 transaction.Commit();
+                transaction.Dispose();
 
                 return insert_id;
             }
@@ -252,6 +253,7 @@ namespace VisualRadioPlugin.Utils.Helpers.ModelHelpers
                 transaction = connection.BeginTransaction();
                 var result = await UnsafeExecuteQuery(connection, query_text, parameters, transaction);
                 transaction.Commit();
+                transaction.Dispose();
                 return result;
             }
             catch (Exception)
@@ -291,11 +293,11 @@ namespace VisualRadioPlugin.Utils.Helpers.ModelHelpers
         /// </summary>
         private static async Task<int> GetLastIdentity(SqlConnection connection, string table_name, SqlTransaction transaction)
         {
-            var get_query = "select IDENT_CURRENT(@table_name)";
+            // the identity made by this connection's own insert, whatever other sessions insert meanwhile
+            var get_query = "select @@IDENTITY";
 
             using (var command = new SqlCommand(get_query, connection))
             {
-                command.Parameters.AddWithValue("@table_name", table_name);
                 command.Transaction = transaction;
                 var identity = await command.ExecuteScalarAsync();
                 return int.Parse(identity.ToString());

@@ -59,7 +59,7 @@ namespace VisualRadioPlugin.Utils.EventManagers.Sequences
 		private void OnTimeoutTimerElapsed(object sender, ElapsedEventArgs e)
 		{
 			Status = EventSequenceStatus.Timeout;
-			PluginLog.LogWarning($"Event Sequence ended by timeout. Waiting event type: {_waitingEvent.Type}");
+			PluginLog.LogWarning($"Event Sequence ended by timeout. Waiting event type: {_waitingEvent?.Type}");
 		}
 
 		public void Start()
@@ -136,11 +136,12 @@ namespace VisualRadioPlugin.Utils.EventManagers.Sequences
 		{
             lock (_processIncomeLocalEventLock)
             {
-                if (!CheckEvent(incoming_event, waiting_event))
+                if (waiting_event != _waitingEvent || !CheckEvent(incoming_event, waiting_event))
                 {
                     return;
                 }
 
+                _waitingEvent = null;
                 _timeoutTimer.Stop();
 
                 if (incoming_event.Type == LocalEventType.Failed)

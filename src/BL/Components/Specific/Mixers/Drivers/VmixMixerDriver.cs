@@ -65,7 +65,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                 if (!config.Overlay.HasValue)
                     continue;
 
-                var function_name = (mode ? $"OverlayInput{config.Overlay.Value}In" : $"OverlayInput{config.Overlay.Value}Out") + "&input=" + source_config.Name;
+                var function_name = (mode ? $"OverlayInput{config.Overlay.Value}In" : $"OverlayInput{config.Overlay.Value}Out") + "&input=" + Uri.EscapeDataString(source_config.Name);
                 var sub_result = await SendFunctionAsync(client, vmix_uri, function_name);
                 result &= sub_result;
             }
@@ -127,7 +127,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
             bool result;
             if (specific_overlay != null)
             {
-                var function_name = $"OverlayInput{specific_overlay}" + $"&input={source_name}";
+                var function_name = $"OverlayInput{specific_overlay}" + $"&input={Uri.EscapeDataString(source_name)}";
                 result = await SendFunctionAsync(client, vmix_uri, function_name);
             }
             else
@@ -145,7 +145,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
             for (int i = 0; i < texts.Count; i++)
             {
                 var text = texts[i];
-                var function_name = $"settext&input={source_name}&selectedindex={i}&value={text}";
+                var function_name = $"settext&input={Uri.EscapeDataString(source_name)}&selectedindex={i}&value={Uri.EscapeDataString(text)}";
                 var result = await SendFunctionAsync(client, vmix_uri, function_name);
                 if (!result)
                     return false;
@@ -284,7 +284,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                 {
                     case SourceTransition.Cut:
                         var function_name = "CutDirect";
-                        var url_request = vmix_uri + "/api/?function=" + function_name + "&input=" + input_name;
+                        var url_request = vmix_uri + "/api/?function=" + function_name + "&input=" + Uri.EscapeDataString(input_name);
                         var result = await HttpGetAsync(client, url_request);
                         return result;
 
@@ -299,7 +299,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                         if (!set_duration_result)
                             return false;
 
-                        var preview_url_request = vmix_uri + "/api/?function=PreviewInput&input=" + input_name;
+                        var preview_url_request = vmix_uri + "/api/?function=PreviewInput&input=" + Uri.EscapeDataString(input_name);
                         var set_preview_result = await HttpGetAsync(client, preview_url_request);
                         if (!set_preview_result)
                             return false;

@@ -55,32 +55,35 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Brains
 
         private Device GetOrBuildDevice(int device_id)
         {
-            var device_config = _configRepository.CachedConfig?.Devices?.FirstOrDefault(x => x.Id == device_id);
-            if (device_config == null)
+            lock (_devices)
             {
-                if (_devices.TryRemove(device_id, out var old_device))
-                    old_device.Dispose();
-
-                return null;
-            }
-
-            var device = _devices.GetOrAdd(device_id, (i => BuildDevice(device_config)));
-            if (device.Config.GetFullConnectionHashCode() != device_config.GetFullConnectionHashCode())
-            {
-                device = BuildDevice(device_config);
-                _devices.AddOrUpdate(device_id, i => device, (i, old_device) =>
+                var device_config = _configRepository.CachedConfig?.Devices?.FirstOrDefault(x => x.Id == device_id);
+                if (device_config == null)
                 {
-                    old_device.Dispose();
-                    return device;
-                });
-            }
+                    if (_devices.TryRemove(device_id, out var old_device))
+                        old_device.Dispose();
 
-            if (device.Config.GetPresetsHashCode() != device_config.GetPresetsHashCode())
-            {
-                device.UpdatePresets(device_config);
-            }
+                    return null;
+                }
 
-            return device;
+                var device = _devices.GetOrAdd(device_id, (i => BuildDevice(device_config)));
+                if (device.Config.GetFullConnectionHashCode() != device_config.GetFullConnectionHashCode())
+                {
+                    device = BuildDevice(device_config);
+                    _devices.AddOrUpdate(device_id, i => device, (i, old_device) =>
+                    {
+                        old_device.Dispose();
+                        return device;
+                    });
+                }
+
+                if (device.Config.GetPresetsHashCode() != device_config.GetPresetsHashCode())
+                {
+                    device.UpdatePresets(device_config);
+                }
+
+                return device;
+            }
         }
 
         private static Device BuildDevice(BL.Models.Configs.DeviceConfigs.DeviceConfig device_config)

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Collections.Specialized;
+using System.Runtime.Serialization;
 using Solrovan.Helpers;
 using CommonUtils.Collections;
 using CommonUtils.ModelProviders;
@@ -17,12 +18,20 @@ namespace VisualRadioPlugin.BL.Models.Configs.DeviceConfigs
         private string _port;
         private bool _errorLog;
         private int _cameraId = 1;
+        private bool _deserializing;
 
         public DeviceConfig()
         {
             _presetsOnCollectionChanged = (sender, args) => { OnPropertyChanged(nameof(Presets)); };
             Presets = new TrulyObservableCollection<DevicePresetConfig>();
         }
+
+        // a stored config keeps its camera id and port: the protocol's defaults are for the user's choice only
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context) => _deserializing = true;
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context) => _deserializing = false;
 
         [JsonProperty(PropertyName = "cameraId")]
         public int CameraId
@@ -44,12 +53,12 @@ namespace VisualRadioPlugin.BL.Models.Configs.DeviceConfigs
             {
                 if (value == _protocolType) return;
                 _protocolType = value;
-                if (_protocolType == CameraProtocolType.Canon)
+                if (_protocolType == CameraProtocolType.Canon && !_deserializing)
                 {
                     CameraId = 1;
                     Port = "52381";
                 }
-                else if (_protocolType == CameraProtocolType.PtzOptics)
+                else if (_protocolType == CameraProtocolType.PtzOptics && !_deserializing)
                 {
                     CameraId = 1;
                 }
@@ -150,8 +159,8 @@ namespace VisualRadioPlugin.BL.Models.Configs.DeviceConfigs
         public static DeviceConfig CloneConfigWithoutPresets(this DeviceConfig device_config) => new DeviceConfig
         {
             Name = device_config.Name,
-            CameraId = device_config.CameraId,
             ProtocolType = device_config.ProtocolType,
+            CameraId = device_config.CameraId,
             IpAddress = device_config.IpAddress,
             Port = device_config.Port,
             ErrorLog = device_config.ErrorLog
@@ -160,8 +169,8 @@ namespace VisualRadioPlugin.BL.Models.Configs.DeviceConfigs
         public static void MapCloneConfigWithoutPresets(this DeviceConfig source, DeviceConfig destination)
         {
             destination.Name = source.Name;
-            destination.CameraId = source.CameraId;
             destination.ProtocolType = source.ProtocolType;
+            destination.CameraId = source.CameraId;
             destination.IpAddress = source.IpAddress;
             destination.Port = source.Port;
             destination.ErrorLog = source.ErrorLog;

@@ -25,7 +25,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 					return new PanasonicCameraPreset();
 
 				default:
-					PluginLog.LogWarning($"Unknown type '{config.GetType()}' of config.");
+					PluginLog.LogWarning($"Unknown type '{config.ProtocolType}' of config.");
 					return null;
 			}
 		}

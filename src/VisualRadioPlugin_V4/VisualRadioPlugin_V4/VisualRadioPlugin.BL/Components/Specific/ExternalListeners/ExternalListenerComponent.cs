@@ -113,6 +113,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners
             if (!disposing)
                 return;
 
+            _playerNotifyTimer?.Dispose();
             _eventSubscription?.UnSubscribe();
             _eventSubscription?.Disconnect();
 

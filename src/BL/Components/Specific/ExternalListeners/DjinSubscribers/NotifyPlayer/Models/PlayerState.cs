@@ -35,7 +35,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
             {
                 unchecked
                 {
-                    return ((obj.PlayingElems != null ? obj.PlayingElems.GetHashCode() : 0) * 397) ^ (obj.NextElem != null ? obj.NextElem.GetHashCode() : 0);
+                    return ((obj.PlayingElems != null ? obj.PlayingElems.Count : 0) * 397) ^ (obj.NextElem != null ? PlayerElem.Comparer.GetHashCode(obj.NextElem) : 0);
                 }
             }
         }

@@ -287,8 +287,9 @@ namespace VisualRadioPlugin.BL.Components.Specific.Scenes.Brains.SwitchLogic
 
         private static SceneSourceConfig FindNextClosePlanSource(ProcessState state, int? active_source_id)
         {
-            var max_priority = state.AllActiveSources.Max(x => x.Priority);
-            var sources = state.AllActiveSources.Where(x => x.Priority == max_priority).ToList();
+            var close_plan_sources = state.AllActiveSources.Where(x => x.Type == SceneSourceType.ClosePlan).ToList();
+            var max_priority = close_plan_sources.Max(x => x.Priority);
+            var sources = close_plan_sources.Where(x => x.Priority == max_priority).ToList();
 
             if (sources.Count == 1)
             {
@@ -375,8 +376,8 @@ namespace VisualRadioPlugin.BL.Components.Specific.Scenes.Brains.SwitchLogic
             try
             {
                 _cts.Cancel();
-                _processTask?.Wait(1000);
-                _processTask?.Dispose();
+                if (_processTask?.Wait(1000) == true)
+                    _processTask.Dispose();
             }
             catch (AggregateException)
             {
