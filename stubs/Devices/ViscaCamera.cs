@@ -72,9 +72,8 @@ namespace Devices
 
         private byte[] Inquire(byte category, byte command)
         {
-            // In the 5-nibble mode the position reply is as long as the DataVideo driver reads it: zero nibbles follow up to byte 14.
             if (category == CATEGORY_PAN_TILTER && command == PT_POSITION_INQ)
-                return Split(Pan, _panNibbles).Concat(Split(Tilt, 4)).Concat(new byte[_panNibbles == 5 ? 4 : 0]).ToArray();
+                return Split(Pan, _panNibbles).Concat(Split(Tilt, 4)).ToArray();
             if (category == CATEGORY_INTERFACE && command == DEVICE_INFO)
                 return new byte[] { 0x00, 0x01, 0x05, 0x1D, 0x01, 0x00, 0x02 };   // vendor Sony, model, ROM, sockets
             if (category != CATEGORY_CAMERA)

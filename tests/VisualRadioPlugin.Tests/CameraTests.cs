@@ -2,9 +2,12 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using CommonUtils.Exceptions;
 using Devices;
 using VisualRadioPlugin.BL.Components.Common;
 using VisualRadioPlugin.BL.Components.Specific.Devices;
@@ -15,6 +18,7 @@ using VisualRadioPlugin.BL.Models;
 using VisualRadioPlugin.BL.Models.Configs.DeviceConfigs;
 using VisualRadioPlugin.Drivers;
 using VisualRadioPlugin.Drivers.Panasonic;
+using VisualRadioPlugin.Drivers.Sony;
 using VisualRadioPlugin.Drivers.Visca;
 using VisualRadioPlugin.Utils.EventManagers;
 using VisualRadioPlugin.Utils.EventManagers.Events;
@@ -169,6 +173,7 @@ namespace VisualRadioPlugin.Tests
         public void ConnectionCheckAndReadBack(CameraProtocolType protocol)
         {
             var visca = new ViscaCamera(protocol is CameraProtocolType.Canon or CameraProtocolType.DataVideo ? 5 : 4);
+            var visca_protocol = protocol is CameraProtocolType.Visca or CameraProtocolType.DataVideo or CameraProtocolType.Canon;
             using var panasonic = protocol == CameraProtocolType.Panasonic ? new PanasonicCamera(0) : null;
             using var jvc = protocol == CameraProtocolType.ViscaJvc ? new JvcCamera(0, "jvc", "0000") : null;
             var (port, stop) = protocol switch
@@ -184,6 +189,8 @@ namespace VisualRadioPlugin.Tests
 
                 // the camera is moved, then its position is saved as a preset
                 var moved = Preset(protocol == CameraProtocolType.Panasonic);
+                if (visca_protocol)
+                    (moved.WhiteBalanceType, moved.ColorTempValue) = (CameraWhiteBalanceType.ColorTemperature, 0x25);
                 ApplyDirectly(Device(protocol, port), moved);
                 Func<bool> camera_holds_it = protocol switch
                 {
@@ -195,9 +202,11 @@ namespace VisualRadioPlugin.Tests
                 var saved = SaveFromCamera(Device(protocol, port), protocol == CameraProtocolType.Panasonic ? new PanasonicCameraPreset() : new ViscaCameraPreset());
                 Assert.Equal((moved.PanPosition, moved.TiltPosition, moved.ZoomPosition, moved.FocusAuto, moved.FocusPosition),
                              (saved.PanPosition, saved.TiltPosition, saved.ZoomPosition, saved.FocusAuto, protocol == CameraProtocolType.ViscaJvc ? moved.FocusPosition : saved.FocusPosition));
+                if (visca_protocol)
+                    Assert.Equal((CameraWhiteBalanceType.ColorTemperature, 0x25), (saved.WhiteBalanceType, saved.ColorTempValue));
             }
 
-            var nothing = protocol is CameraProtocolType.Canon or CameraProtocolType.Visca or CameraProtocolType.DataVideo ? ViscaCamera.FreeUdpPort() : VmixStandIn.FreePort();
+            var nothing = visca_protocol ? ViscaCamera.FreeUdpPort() : VmixStandIn.FreePort();
             Assert.NotEqual(true, ConnectionCheck(Device(protocol, nothing)));
         }
 
@@ -209,6 +218,63 @@ namespace VisualRadioPlugin.Tests
             driver.StateChanged += (sender, state) => { if (++changes == 2) done.TrySetResult(true); };   // before and after ApplyPreset
             driver.ApplyPreset(preset);
             Assert.True(done.Task.Wait(15000));
+        }
+
+        #endregion
+
+        #region The transports under the drivers
+
+        [Fact]
+        public void ConnectionClosedByTheCameraIsDisposedQuietly()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var client = new SocketClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, SocketProtocol.TCP);
+            Assert.True(client.Connect());
+            listener.AcceptTcpClient().Close();
+            listener.Stop();
+
+            Assert.True(Eventually(() => !client.IsConnected));
+            client.Dispose();
+        }
+
+        [Fact]
+        public async Task TcpQueryReturnsOnceTheCameraHasAnswered()
+        {
+            var (port, stop) = new ViscaCamera().ServeTcp(0);   // keeps the connection open, as cameras do
+            using (stop)
+            {
+                using var controller = new ViscaTcpController(Device(CameraProtocolType.Visca, port), TimeSpan.FromSeconds(3));
+                var reply = await controller.QueryAsync(ViscaPacketHelper.PrepareCameraInfoPacket(), CancellationToken.None);
+                Assert.Equal(new byte[] { 0x90, 0x50, 0x00, 0x01 }, reply.Bytes.Take(4));
+            }
+        }
+
+        [Fact]
+        public async Task SonyCameraGetsTheSequenceResetWhileAQueryWaits()
+        {
+            using var camera = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            using var controller = new SonyUdpController(Device(CameraProtocolType.Canon, ((IPEndPoint)camera.Client.LocalEndPoint).Port), 1000, Solrovan.Sys.DebugLog.Implementation);
+            UdpReceiveResult Receive()
+            {
+                var received = camera.ReceiveAsync();
+                Assert.True(received.Wait(2000));   // the query itself waits 5 s
+                return received.Result;
+            }
+
+            var query = Task.Run(() => controller.QueryAsync(ViscaPacketHelper.PrepareCameraInfoPacket(), CancellationToken.None));
+            var request = Receive();
+            camera.Send(new byte[] { 0x02, 0x01, 0x00, 0x02, 0, 0, 0, 0, 0x0F, 0x01 }, 10, request.RemoteEndPoint);   // abnormal sequence number
+            Assert.Equal(SonyPacket.BuildResetPacket().Bytes, Receive().Buffer);
+            await Assert.ThrowsAsync<BusinessException>(() => query);
+
+            // the old request's late completion is dropped, and the next query is answered
+            camera.Send(new byte[] { 0x01, 0x11, 0x00, 0x03, 0, 0, 0, 1, 0x90, 0x50, 0xFF }, 11, request.RemoteEndPoint);
+            var handled = (AutoResetEvent)typeof(SonyUdpController).GetField("_autoEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+            Assert.True(handled.WaitOne(2000));
+            var next = Task.Run(() => controller.QueryAsync(ViscaPacketHelper.PrepareCameraInfoPacket(), CancellationToken.None));
+            camera.Send(new byte[] { 0x01, 0x11, 0x00, 0x04, 0, 0, 0, 2, 0x90, 0x50, 0x07, 0xFF }, 12, Receive().RemoteEndPoint);
+            Assert.Equal(0x07, (await next).Bytes[2]);
         }
 
         #endregion

@@ -347,6 +347,10 @@ namespace VisualRadioPlugin.Drivers
             {
                 _connSocket.Shutdown(SocketShutdown.Both);
             }
+            catch (ObjectDisposedException)
+            {
+                // already closed by the receive callback when the peer went away
+            }
             finally
             {
                 _connSocket.Close();

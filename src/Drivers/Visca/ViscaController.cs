@@ -66,14 +66,13 @@ public class ViscaController : ICameraController<ViscaPacket, ViscaPacket>, IDis
 
 	public Task<ViscaPacket> QueryAsync (ViscaPacket packet, CancellationToken token)
 	{
-		_exception = null;
-		_viscaResult = new ViscaPacket (packet.ViscaType, packet.ViscaCategory, packet.Command);
-
 		if (token.IsCancellationRequested) {
 			return Task.FromException<ViscaPacket> (new OperationCanceledException (token));
 		}
 
 		lock (_syncObj) {
+			_exception = null;
+			_viscaResult = new ViscaPacket (packet.ViscaType, packet.ViscaCategory, packet.Command);
 			_responsePacketAggregator.Clear ();
 			_autoEvent.Reset ();
 
@@ -108,10 +107,9 @@ public class ViscaController : ICameraController<ViscaPacket, ViscaPacket>, IDis
 
 	public Task SendAsync (ViscaPacket packet, CancellationToken token)
 	{
-		_exception = null;
-		_viscaResult = new ViscaPacket (packet.ViscaType, packet.ViscaCategory, packet.Command);
-
 		lock (_syncObj) {
+			_exception = null;
+			_viscaResult = new ViscaPacket (packet.ViscaType, packet.ViscaCategory, packet.Command);
 			_responsePacketAggregator.Clear ();
 
 			if (!CheckConnection ()) {
@@ -119,7 +117,9 @@ public class ViscaController : ICameraController<ViscaPacket, ViscaPacket>, IDis
 			}
 
 			packet.Prepare (_cameraAddress);
-			_socketClient.SendData (packet.Bytes.ToArray (), packet.Bytes.Count);
+			if (!_socketClient.SendData (packet.Bytes.ToArray (), packet.Bytes.Count)) {
+				return Task.FromException (new Exception ("Can't send command."));
+			}
 			return Task.CompletedTask;
 		}
 	}

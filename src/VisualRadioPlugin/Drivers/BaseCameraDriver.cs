@@ -443,9 +443,10 @@ namespace VisualRadioPlugin.Drivers
                     var request_timeout = command.Type == DeviceCommand.ApplyPreset ? _requestTimeoutMs * 5 : _requestTimeoutMs;
                     
                     using (var cts = new CancellationTokenSource(request_timeout))
+                    using (var stop_cts = CancellationTokenSource.CreateLinkedTokenSource(_stopToken))   // released with the command
                     {
                         var action_task = asyncAction(command, cts.Token);
-                        var token_task = Task.Delay(Timeout.Infinite, _stopToken);
+                        var token_task = Task.Delay(Timeout.Infinite, stop_cts.Token);
                         await await Task.WhenAny(action_task, token_task);
 
                         SwitchConnectionStateWithLog(cached_is_connected, true);

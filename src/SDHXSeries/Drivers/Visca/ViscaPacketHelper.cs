@@ -16,7 +16,7 @@ namespace VisualRadioPlugin.Drivers.Visca
             packet.AppendByte(VISCA_COMMANDS.VISCA_POWER);
 
             // Add Payload.
-            packet.AppendByte((byte)(power == CameraPowerMode.On ? 1 : 0));
+            packet.AppendByte(power == CameraPowerMode.On ? VISCA_DEFINITIONS.VISCA_ON : VISCA_DEFINITIONS.VISCA_OFF);
 
             return packet;
         }
@@ -43,8 +43,8 @@ namespace VisualRadioPlugin.Drivers.Visca
 
         public static ViscaPacket PrepareIrisResetPacket()
         {
-            var packet = new ViscaPacket(VISCA_FORMATTING.VISCA_COMMAND, VISCA_FORMATTING.VISCA_CATEGORY_CAMERA1, VISCA_COMMANDS.VISCA_IRIS_VALUE);
-            packet.AppendByte(VISCA_COMMANDS.VISCA_IRIS_VALUE);
+            var packet = new ViscaPacket(VISCA_FORMATTING.VISCA_COMMAND, VISCA_FORMATTING.VISCA_CATEGORY_CAMERA1, VISCA_COMMANDS.VISCA_IRIS);
+            packet.AppendByte(VISCA_COMMANDS.VISCA_IRIS);
             packet.AppendByte(VISCA_DEFINITIONS.VISCA_RESET);
 
             return packet;

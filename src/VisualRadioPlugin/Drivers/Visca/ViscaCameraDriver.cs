@@ -409,6 +409,10 @@ namespace VisualRadioPlugin.Drivers.Visca
                     preset.RedGainValue = State.RedGainValue;
                     preset.BlueGainValue = State.BlueGainValue;
                 }
+                else if (preset.WhiteBalanceType == CameraWhiteBalanceType.ColorTemperature)
+                {
+                    preset.ColorTempValue = State.ColorTempValue;
+                }
             }
         }
 

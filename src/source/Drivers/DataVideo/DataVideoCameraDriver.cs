@@ -27,7 +27,7 @@ namespace VisualRadioPlugin.Drivers.DataVideo {
             : base(config, logger, request_timeout_ms, update_state_timeout, keep_alive_timeout, controller) { }
 
         protected override Tuple<int, int> GetPanTiltPosition(ViscaPacket result) {
-            if ((result == null) || (result.Bytes == null) || (result.Bytes.Count < 16)) {
+            if ((result == null) || (result.Bytes == null) || (result.Bytes.Count < 12)) {
                 return new Tuple<int, int>(0, 0);
             }
 

@@ -81,10 +81,10 @@ namespace VisualRadioPlugin.Drivers.Sony {
             Bytes.Add((byte)(len & 0xFF));
 
             // Sequence number
-            Bytes.Add((byte)((sequence_number & 0xF000u) >> 12));
-            Bytes.Add((byte)((sequence_number & 0x0F00u) >> 8));
-            Bytes.Add((byte)((sequence_number & 0x00F0u) >> 4));
-            Bytes.Add((byte)((sequence_number & 0x000Fu) >> 0));
+            Bytes.Add((byte)((sequence_number & 0xFF000000u) >> 24));
+            Bytes.Add((byte)((sequence_number & 0x00FF0000u) >> 16));
+            Bytes.Add((byte)((sequence_number & 0x0000FF00u) >> 8));
+            Bytes.Add((byte)((sequence_number & 0x000000FFu) >> 0));
 
             // Payload
             Bytes.AddRange(visca_packet.Bytes);

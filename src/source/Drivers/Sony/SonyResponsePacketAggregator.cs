@@ -50,7 +50,7 @@ namespace VisualRadioPlugin.Drivers.Sony {
             }
             // Visca completed/Error/Accepted
             if (packet.PayloadType == SonyPayloadType.ViscaReplay) {
-                packet.SequenceNumber = (((uint)data[4] << 0x0C) + ((uint)data[5] << 0x8) + ((uint)data[6] << 0x4) + data[7]);
+                packet.SequenceNumber = (((uint)data[4] << 0x18) + ((uint)data[5] << 0x10) + ((uint)data[6] << 0x8) + data[7]);
 
                 _viscaResponsePacketAggregator.Aggregate(packet.BytesPayload.ToArray());
                 packet.ViscaPayload = _viscaResponsePacketAggregator.GetLastError()

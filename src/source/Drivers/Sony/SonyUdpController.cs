@@ -18,7 +18,7 @@ namespace VisualRadioPlugin.Drivers.Sony {
         /// <summary>
         /// The last time that the sequence was sent, spans [0 to 65535].
         /// </summary>
-        private static int _sequenceNumber = 0;
+        private int _sequenceNumber = 0;
 
         // -------------------------------------------------------------------------
         // Functions
@@ -26,7 +26,7 @@ namespace VisualRadioPlugin.Drivers.Sony {
         /// <summary>
         /// Return the next serial number.
         /// </summary>
-        private static uint IncrementSequenceNumber() {
+        private uint IncrementSequenceNumber() {
             return (uint)(Interlocked.Increment(ref _sequenceNumber));
         }
 
@@ -73,11 +73,10 @@ namespace VisualRadioPlugin.Drivers.Sony {
         /// <param name="token">The cancellation token.</param>
         /// <returns>Promise.</returns>
         public Task SendAsync(ViscaPacket packet, CancellationToken token) {
-            _exception = null;
-            // Separate copies from viscaPacket to avoid parallel read-write.
-            _viscaResult = new ViscaPacket(packet.ViscaType, packet.ViscaCategory, packet.Command);
-
             lock (_syncObj) {
+                _exception = null;
+                // Separate copies from viscaPacket to avoid parallel read-write.
+                _viscaResult = new ViscaPacket(packet.ViscaType, packet.ViscaCategory, packet.Command);
                 _responsePacketAggregator.Clear();
                 if (!CheckConnection()) {
                     return Task.FromException(new Exception("Can't connect."));
@@ -86,7 +85,9 @@ namespace VisualRadioPlugin.Drivers.Sony {
                 packet.Prepare(SonyPacket.CAMERA_ADDRESS);
 
                 var sonyPacket = new SonyPacket(packet, IncrementSequenceNumber());
-                _socketClient.SendData(sonyPacket.Bytes.ToArray(), sonyPacket.Bytes.Count);
+                if (!_socketClient.SendData(sonyPacket.Bytes.ToArray(), sonyPacket.Bytes.Count)) {
+                    return Task.FromException(new Exception("Can't send command."));
+                }
 
                 return Task.CompletedTask;
             }
@@ -101,17 +102,16 @@ namespace VisualRadioPlugin.Drivers.Sony {
         /// <param name="token">The cancellation token.</param>
         /// <returns>Promise that result runs and returns Visca response.</returns>
         public Task<ViscaPacket> QueryAsync(ViscaPacket packet, CancellationToken token) {
-            // Reset
-            _exception = null;
-            // Separate copies from viscaPacket to avoid parallel read-write.
-            _viscaResult = new ViscaPacket(packet.ViscaType, packet.ViscaCategory, packet.Command);
-
             // Task cancelled
             if (token.IsCancellationRequested) {
                 return Task.FromException<ViscaPacket>(new OperationCanceledException(token));
             }
 
             lock (_syncObj) {
+                // Reset
+                _exception = null;
+                // Separate copies from viscaPacket to avoid parallel read-write.
+                _viscaResult = new ViscaPacket(packet.ViscaType, packet.ViscaCategory, packet.Command);
                 _responsePacketAggregator.Clear();
                 _autoEvent.Reset();
                 // Check connection
@@ -157,18 +157,17 @@ namespace VisualRadioPlugin.Drivers.Sony {
             _exception = null;
             _viscaResult = null;
 
-            lock (_syncObj) {
-                _responsePacketAggregator.Clear();
-                // Check connection
-                if (!CheckConnection()) {
-                    return false;
-                }
-
-                var sonyPacket = SonyPacket.BuildResetPacket();
-
-                // Sending data to camera
-                return _socketClient.SendData(sonyPacket.Bytes.ToArray(), sonyPacket.Bytes.Count);
+            // No _syncObj here: this runs in the receive callback while a query holds the lock waiting for this very reply.
+            _responsePacketAggregator.Clear();
+            // Check connection
+            if (!CheckConnection()) {
+                return false;
             }
+
+            var sonyPacket = SonyPacket.BuildResetPacket();
+
+            // Sending data to camera
+            return _socketClient.SendData(sonyPacket.Bytes.ToArray(), sonyPacket.Bytes.Count);
         }
 
         /// <summary>
@@ -228,13 +227,13 @@ namespace VisualRadioPlugin.Drivers.Sony {
             else {
                 packet = _responsePacketAggregator.GetLastViscaErrorOrDefault();
                 if (packet != null) {
-                    _exception = new BusinessException("ViscaError: '" + packet.ViscaPayload.ToErrorString() + "' for command: '" + _viscaResult.ToFormatString() + "'.");
+                    _exception = new BusinessException("ViscaError: '" + packet.ViscaPayload.ToErrorString() + "' for command: '" + _viscaResult?.ToFormatString() + "'.");
                     _autoEvent.Set();
                 }
                 else {
                     packet = _responsePacketAggregator.GetLastViscaCompletedOrDefault();
                     if (packet != null) {
-                        _viscaResult.SetBytes(packet.ViscaPayload.Bytes.ToArray());
+                        _viscaResult?.SetBytes(packet.ViscaPayload.Bytes.ToArray());
                         _autoEvent.Set();
                     }
                 }

@@ -33,7 +33,7 @@ namespace VisualRadioPlugin.Drivers.Visca
                 var token = cts.Token;
                 try
                 {
-                    var client = new TcpClient(_host, _port) { LingerState = new LingerOption(true, 0) };
+                    using var client = new TcpClient(_host, _port) { LingerState = new LingerOption(true, 0) };
                     using (token.Register(client.Close))
                     {
                         var stream = client.GetStream();
@@ -42,7 +42,17 @@ namespace VisualRadioPlugin.Drivers.Visca
                         byte[] buffer;
                         using (var ms = new MemoryStream())
                         {
-                            await stream.CopyToAsync(ms, 16, token);
+                            // the camera keeps the connection open: read up to its completion or error reply
+                            var chunk = new byte[16];
+                            int read;
+                            while ((read = await stream.ReadAsync(chunk, 0, chunk.Length, token)) > 0)
+                            {
+                                ms.Write(chunk, 0, read);
+                                buffer = ms.ToArray();
+                                var reply_start = buffer.Length > 1 ? Array.LastIndexOf(buffer, (byte)0xFF, buffer.Length - 2) + 1 : 0;
+                                if (buffer[buffer.Length - 1] == 0xFF && buffer.Length - reply_start > 2 && (buffer[reply_start + 1] & 0xF0) is 0x50 or 0x60)
+                                    break;
+                            }
                             buffer = ms.ToArray();
                         }
 
@@ -87,7 +97,7 @@ namespace VisualRadioPlugin.Drivers.Visca
                 var token = cts.Token;
                 try
                 {
-                    var client = new TcpClient(_host, _port) { LingerState = new LingerOption(true, 0) };
+                    using var client = new TcpClient(_host, _port) { LingerState = new LingerOption(true, 0) };
                     using (token.Register(client.Close))
                     {
                         var stream = client.GetStream();
