@@ -31,7 +31,7 @@ namespace Devices
             ["QID"] = ("OID:", "OID:"), ["QSV"] = ("QSV:", "QSV:"), ["QSF"] = ("OSF:", "OSF:"), ["QSH"] = ("OSH:", "OSH:"),
             ["QMS"] = ("OMS:", "OMS:"), ["QSJ:03"] = ("OSJ:03:", "OSJ:03:"), ["QSJ:06"] = ("OSJ:06:", "OSJ:06:"),
             ["QSJ:09"] = ("OSJ:09:", "OSJ:09:"), ["QGU"] = ("OGU:", "OGU:"), ["QAW"] = ("OAW:", "OAW:"), ["QGB"] = ("OBG:", "OBG:"),
-            ["QSG:3A"] = ("OSG:3A:", "OSG:3A:"), ["QGR"] = ("ORG:", "OGR:"), ["QSG:39"] = ("OSG:39:", "OSG:39:"),
+            ["QSG:3A"] = ("OSG:3A:", "OSG:3A:"), ["QGR"] = ("ORG:", "ORG:"), ["QSG:39"] = ("OSG:39:", "OSG:39:"),
             ["QSD:B1"] = ("OSD:B1:", "OSD:B1:"), ["QSI:20"] = ("OSI:20:", "OSI:20:"),
         };
 

@@ -41,8 +41,7 @@ namespace VisualRadioPlugin.Tests
 
         private static ViscaCameraPreset Preset(bool panasonic = false)
         {
-            // Panasonic applies the focus position only with a manual exposure
-            var preset = panasonic ? new PanasonicCameraPreset { PlaybackSpeed = 10, AutomaticExposureMode = CameraExposureMode.Manual, IrisAuto = true } : new ViscaCameraPreset();
+            var preset = panasonic ? new PanasonicCameraPreset { PlaybackSpeed = 10, WhiteBalanceType = CameraWhiteBalanceType.Manual } : new ViscaCameraPreset();
             preset.Id = "p1";
             preset.Name = "Close-up";
             (preset.PanPosition, preset.TiltPosition, preset.ZoomPosition) = (0x1234, 0x0567, 0x0890);
@@ -143,6 +142,27 @@ namespace VisualRadioPlugin.Tests
             Assert.Null(DeviceDriverFactory.Build(Device(CameraProtocolType.Visca, 1, camera_id: 0), TimeSpan.Zero, TimeSpan.Zero));
         }
 
+        [Fact]
+        public async Task EmulatedCameraKeepsWhatItIsSet()
+        {
+            using var driver = DeviceDriverFactory.Build(Device(CameraProtocolType.Emulation, 0), TimeSpan.Zero, TimeSpan.Zero);
+            var state = (ICameraState)typeof(BaseCameraDriver).GetField("State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(driver);
+            Task Run(string handler, params object[] args) => (Task)CallPrivate(driver, handler, args.Append(CancellationToken.None).ToArray());
+            var preset = Preset();
+            (preset.AutomaticExposureMode, preset.ShutterValue, preset.WhiteBalanceType) = (CameraExposureMode.ShutterPriority, 0x21, CameraWhiteBalanceType.Manual);
+
+            await Run("ExecuteApplyPresetAsync", preset);
+            Assert.Equal((CameraExposureMode.ShutterPriority, 0x21), (state.ExposureMode, state.ShutterValue));
+            await Run("ExecuteRedGainAsync", 200);
+            await Run("ExecuteFocusAsync", CameraFocusType.Up);   // the preset's focus is manual: the lens may be driven
+            await Run("ExecuteUpdateStateAsync");
+            Assert.Equal(200, state.RedGainValue);
+
+            await Run("ExecuteFocusAsync", CameraFocusType.Auto);
+            await Run("ExecuteUpdateStateAsync");
+            await Assert.ThrowsAsync<BusinessException>(() => Run("ExecuteFocusAsync", CameraFocusType.Up));
+        }
+
         #region Job 12: connection check and read-back, one protocol per transport
 
         private static bool? ConnectionCheck(DeviceConfig device)
@@ -202,12 +222,17 @@ namespace VisualRadioPlugin.Tests
                 var saved = SaveFromCamera(Device(protocol, port), protocol == CameraProtocolType.Panasonic ? new PanasonicCameraPreset() : new ViscaCameraPreset());
                 Assert.Equal((moved.PanPosition, moved.TiltPosition, moved.ZoomPosition, moved.FocusAuto, moved.FocusPosition),
                              (saved.PanPosition, saved.TiltPosition, saved.ZoomPosition, saved.FocusAuto, protocol == CameraProtocolType.ViscaJvc ? moved.FocusPosition : saved.FocusPosition));
-                if (visca_protocol)
-                    Assert.Equal((CameraWhiteBalanceType.ColorTemperature, 0x25), (saved.WhiteBalanceType, saved.ColorTempValue));
+                if (protocol != CameraProtocolType.ViscaJvc)
+                    Assert.Equal((moved.WhiteBalanceType, moved.ColorTempValue), (saved.WhiteBalanceType, saved.ColorTempValue));
             }
 
             var nothing = visca_protocol ? ViscaCamera.FreeUdpPort() : VmixStandIn.FreePort();
             Assert.NotEqual(true, ConnectionCheck(Device(protocol, nothing)));
+            if (protocol == CameraProtocolType.ViscaJvc)
+            {
+                using var locked = new JvcCamera(0, "jvc", "another password");   // answers, but opens no session
+                Assert.NotEqual(true, ConnectionCheck(Device(protocol, locked.Port)));
+            }
         }
 
         private static void ApplyDirectly(DeviceConfig device, ViscaCameraPreset preset)

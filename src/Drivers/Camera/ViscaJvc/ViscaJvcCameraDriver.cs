@@ -61,7 +61,7 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
 			}
 			catch (BusinessException)
 			{
-				// hide
+				throw;
 			}
 			catch (Exception e)
 			{

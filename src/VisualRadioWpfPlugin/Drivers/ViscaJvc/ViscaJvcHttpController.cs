@@ -94,7 +94,7 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
                return result;
             }
 
-            var _params = new JObject() { { "Command", request.Command}, {"SessionID", _sessionId} };
+            var _params = new JObject() { { "Command", request.Command}, {"SessionID", session_id} };
 
             if (request.Params != null)
                 _params.Add("Params", request.Params);
@@ -118,7 +118,8 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
                 {
                     var sb = new StringBuilder(response_string);
                     int i = response_string.LastIndexOf(',');
-                    sb[i] = '}';
+                    if (i >= 0)
+                        sb[i] = '}';
                     response_object = JObject.Parse(sb.ToString());
                 }
                 else
@@ -181,7 +182,7 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
                 return null;
 
             //разделяем полученую строку по равно. Первый - имя куки, второй - сам идентификатор
-            var session_id = session_cookie.Split('=');
+            var session_id = session_cookie.Split(';')[0].Split('=');
 
             if (session_id.Length != 2 || string.IsNullOrEmpty(session_id[1]))
             {

@@ -95,7 +95,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 
         private static string ConvertSpeedValueToProtocol(SpeedActionType speed_action_type, int speed)
         {
-            if (speed < 1 || speed > 50)
+            if (speed < 1 || speed > 49)
             {
                 throw new ArgumentOutOfRangeException("speed");
             }

@@ -89,7 +89,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
 
         protected override async Task ExecuteFocusAsync(CameraFocusType focus_type, CancellationToken token)
         {
-            if (State.FocusMode == CameraFocusType.Manual)
+            if (State.FocusMode == CameraFocusType.Auto)
             {
                 if (focus_type == CameraFocusType.Up
                     || focus_type == CameraFocusType.Down
@@ -112,7 +112,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
                     break;
                 case CameraFocusType.Auto:
                 case CameraFocusType.Manual:
-                    State.FocusMode = focus_type;
+                    State.FocusMode = _cameraState.FocusType = focus_type;
                     break;
                 default:
                     break;
@@ -243,7 +243,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
                 throw new ArgumentOutOfRangeException(nameof(red_gain_value));
             }
 
-            State.RedGainValue = red_gain_value;
+            State.RedGainValue = v.Value = red_gain_value;
             return Task.CompletedTask;
         }
 
@@ -261,7 +261,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
                 throw new ArgumentOutOfRangeException(nameof(blue_gain_value));
             }
 
-            State.BlueGainValue = blue_gain_value;
+            State.BlueGainValue = v.Value = blue_gain_value;
             return Task.CompletedTask;
         }
 
@@ -286,9 +286,9 @@ namespace VisualRadioPlugin.Drivers.Emulation
                 State.FocusValue = preset.FocusPosition;
             }
 
-            if (preset.AutomaticExposureMode == CameraExposureMode.Manual)
+            if (preset.AutomaticExposureMode != CameraExposureMode.Auto)
             {
-                State.ExposureMode = CameraExposureMode.Manual;
+                State.ExposureMode = preset.AutomaticExposureMode;
                 State.IrisValue = preset.IrisPosition;
                 State.ShutterValue = preset.ShutterValue;
                 State.GainValue = preset.GainValue;

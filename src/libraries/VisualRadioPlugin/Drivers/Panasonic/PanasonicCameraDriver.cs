@@ -397,11 +397,28 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 					{
 						exceptions.Add(e);
 					}
+				}
+			}
 
+			try
+			{
+				command_type = PanasonicCommandType.AwbModeControl;
+				task = SetCameraWhiteBalanceType(preset.WhiteBalanceType, token);
+				await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
+			}
+			catch (Exception e)
+			{
+				exceptions.Add(e);
+			}
+
+			try
+			{
+				if (preset.WhiteBalanceType == CameraWhiteBalanceType.Manual)
+				{
 					try
 					{
-						command_type = PanasonicCommandType.AwbModeControl;
-						task = SetCameraWhiteBalanceType(preset.WhiteBalanceType, token);
+						command_type = PanasonicHelper.BlueGainCommandType(_cameraType);
+						task = SetWhiteBalanceGain(command_type, preset.BlueGainValue, token);
 						await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
 					}
 					catch (Exception e)
@@ -411,57 +428,8 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 
 					try
 					{
-						if (preset.WhiteBalanceType == CameraWhiteBalanceType.Manual)
-						{
-							try
-							{
-								command_type = PanasonicHelper.BlueGainCommandType(_cameraType);
-								task = SetWhiteBalanceGain(command_type, preset.BlueGainValue, token);
-								await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
-							}
-							catch (Exception e)
-							{
-								exceptions.Add(e);
-							}
-
-							try
-							{
-								command_type = PanasonicHelper.RedGainCommandType(_cameraType);
-								task = SetWhiteBalanceGain(command_type, preset.RedGainValue, token);
-								await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
-							}
-							catch (Exception e)
-							{
-								exceptions.Add(e);
-							}
-						}
-						else if (preset.WhiteBalanceType == CameraWhiteBalanceType.ColorTemperature)
-						{
-							try
-							{
-								command_type = PanasonicHelper.ColorTempValueCommandType(_cameraType);
-								task = SetColorTemperature(command_type, preset.ColorTempValue, token);
-								await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
-							}
-							catch (Exception e)
-							{
-								exceptions.Add(e);
-							}
-						}
-					}
-					catch (Exception e)
-					{
-						exceptions.Add(e);
-					}
-					
-				}
-
-				if (!preset.FocusAuto)
-				{
-					try
-					{
-						command_type = PanasonicCommandType.FocusPositionControl;
-						task = SetPosition(command_type, preset.FocusPosition, "X3", token);
+						command_type = PanasonicHelper.RedGainCommandType(_cameraType);
+						task = SetWhiteBalanceGain(command_type, preset.RedGainValue, token);
 						await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
 					}
 					catch (Exception e)
@@ -469,11 +437,42 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 						exceptions.Add(e);
 					}
 				}
-
-				if (exceptions.Count > 0)
+				else if (preset.WhiteBalanceType == CameraWhiteBalanceType.ColorTemperature)
 				{
-					throw new BusinessException("One or more errors during ApplyPreset occurred.", new AggregateException(exceptions));
+					try
+					{
+						command_type = PanasonicHelper.ColorTempValueCommandType(_cameraType);
+						task = SetColorTemperature(command_type, preset.ColorTempValue, token);
+						await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
+					}
+					catch (Exception e)
+					{
+						exceptions.Add(e);
+					}
 				}
+			}
+			catch (Exception e)
+			{
+				exceptions.Add(e);
+			}
+
+			if (!preset.FocusAuto)
+			{
+				try
+				{
+					command_type = PanasonicCommandType.FocusPositionControl;
+					task = SetPosition(command_type, preset.FocusPosition, "X3", token);
+					await ExecutePanasonicTaskWithLogIfDebug(command_type, task);
+				}
+				catch (Exception e)
+				{
+					exceptions.Add(e);
+				}
+			}
+
+			if (exceptions.Count > 0)
+			{
+				throw new BusinessException("One or more errors during ApplyPreset occurred.", new AggregateException(exceptions));
 			}
 		}
 

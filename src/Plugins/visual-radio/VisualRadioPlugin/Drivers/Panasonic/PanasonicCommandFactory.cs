@@ -68,7 +68,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
                 [PanasonicCommandType.Blue3AGainControl] = new Tuple<string, string>("OSG:3A:", "OSG:3A:"),
                 [PanasonicCommandType.Blue3AGainQuery] = new Tuple<string, string>("QSG:3A", "OSG:3A:"),
                 [PanasonicCommandType.RedGainControl] = new Tuple<string, string>("ORG:", "ORG:"),
-                [PanasonicCommandType.RedGainQuery] = new Tuple<string, string>("QGR", "OGR:"),
+                [PanasonicCommandType.RedGainQuery] = new Tuple<string, string>("QGR", "ORG:"),
                 [PanasonicCommandType.Red39GainControl] = new Tuple<string, string>("OSG:39:", "OSG:39:"),
                 [PanasonicCommandType.Red39GainQuery] = new Tuple<string, string>("QSG:39", "OSG:39:"),
                 [PanasonicCommandType.ColorTemperatureB1Control] = new Tuple<string, string>("OSD:B1:", "OSD:B1:"),
