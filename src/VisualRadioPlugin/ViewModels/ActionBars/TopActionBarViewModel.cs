@@ -191,10 +191,11 @@ namespace VisualRadioPlugin.ViewModels.ActionBars
                 int? new_active_scene_id = ConfigRepository.GetActiveSceneId();
                 if (new_active_scene_id == null)
                 {
+                    vm.Dispose();
                     return;
                 }
 
-                bool force_reload_scene_content = new_active_scene_id != old_active_scene_id || !ConfigComponent.SceneConfig.Sources.Any(x => x.Id == _sceneState.ActiveSourceId);
+                bool force_reload_scene_content = new_active_scene_id != old_active_scene_id || !ConfigComponent.SceneConfig.Sources.Any(x => x.Id == _sceneState?.ActiveSourceId);
                 
                 _eventManager.FireEvent(new ChangeSceneRequestCommonEvent(this, Guid.NewGuid(), new_active_scene_id.Value, force_reload_scene_content));
             }

@@ -75,7 +75,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.Scenes
       set
       {
         if ( Equals( value, _sourceDevice ) ) return;
-        SourceDeviceAllPresetsWithEmpty = value?.Presets.BuildListWithFirstNullItem();
+        SourceDeviceAllPresetsWithEmpty = value?.Presets.BuildListWithFirstNullItem() ?? new List< ItemViewModel< DevicePresetConfig > >();
         SourceDevicePresets             = new ObservableCollection< DevicePreset >();
         _sourceDevice  = value;
         OnPropertyChanged();

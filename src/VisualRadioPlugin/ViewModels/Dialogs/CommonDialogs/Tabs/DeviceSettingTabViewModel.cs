@@ -160,7 +160,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs
 
             AddItemClickCommand = new RelayCommand(AddItem);
             DeleteItemClickCommand = new RelayCommand(DeleteItem, () => SelectedItem != null);
-            ShowConnectionSettingsCommand = new RelayCommand(ShowEditItemDialog);
+            ShowConnectionSettingsCommand = new RelayCommand(ShowEditItemDialog, () => SelectedItem != null);
 
             _eventManager.Subscribe(this);
         }
@@ -214,6 +214,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs
             var itemVm = new DeviceConfigViewModel(deviceConfig);
             Items.Add(itemVm);
             SelectedItem = itemVm;
+            UpdateItemsFromSceneState();
             HasChanges = true;
         }
 

@@ -198,7 +198,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
                     CameraDriver.SetWhiteBalance(white_balance);
                     break;
                 case CameraWhiteBalanceType.Manual:
-                    if (WhiteBalanceType == CameraWhiteBalanceType.Manual)
+                    if (WhiteBalanceType != CameraWhiteBalanceType.Manual)
                     {
                         _whiteBalanceType = white_balance;
                         OnPropertyChanged(nameof(WhiteBalanceType));

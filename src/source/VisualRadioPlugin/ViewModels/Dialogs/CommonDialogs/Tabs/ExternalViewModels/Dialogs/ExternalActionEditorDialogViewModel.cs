@@ -130,6 +130,10 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.ExternalViewMo
         {
             if (System.Windows.MessageBox.Show(Resources.AreYouSureWantToExecuteThisActionSequenceNow, Resources.Warning, MessageBoxButton.YesNo,
                     MessageBoxImage.Warning) != MessageBoxResult.Yes) return;
+            // the steps run as they stand in the editor, unsaved edits included
+            SelectedItemViewModel?.UpdateParamsFromViewModel();
+            foreach (var item in Items)
+                item.SerializeActionParams();
             var action_sequence = new ActionSequenceConfig()
             {
                 Id = -1,

@@ -29,6 +29,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.ExternalViewMo
 				_selectedMixerConfig = value;
 				ActionParams.MixerId = _selectedMixerConfig?.Id ?? -1;
 				OnPropertyChanged(nameof(SelectedMixerConfig));
+				OnPropertyChanged(nameof(ResultHttpGetRequestUri));
 			}
 		}
 

@@ -30,6 +30,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.ExternalViewMo
                 }
 
                 _selectedSceneConfig = value;
+                SelectedSceneSourceConfig = null;   // a source belongs to one scene
                 OnPropertyChanged();
             }
         }
