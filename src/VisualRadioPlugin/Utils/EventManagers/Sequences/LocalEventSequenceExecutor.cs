@@ -128,8 +128,8 @@ namespace VisualRadioPlugin.Utils.EventManagers.Sequences
 				return incoming_event.GetType() == waiting_event_type;
 			}
 
-			var reqired_event_type = _requestEventCustomTypeMap[waiting_event_type];
-			return incoming_event.GetType() == reqired_event_type;
+			var required_event_type = _requestEventCustomTypeMap[waiting_event_type];
+			return incoming_event.GetType() == required_event_type;
 		}
 
 		private void ProcessIncomeLocalEvent(ILocalEvent incoming_event, ILocalEvent waiting_event)

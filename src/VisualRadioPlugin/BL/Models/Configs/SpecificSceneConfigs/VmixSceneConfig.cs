@@ -131,12 +131,12 @@ namespace VisualRadioPlugin.BL.Models.Configs.SpecificSceneConfigs
                 var source_name_upper = video_source.SpecificConfig.Name.ToUpper();
                 if (!IsGraphicInputType(source_type_upper))
                 {
-                    var is_widescot = source_name_upper.Contains("WIDESHOT");
+                    var is_wideshot = source_name_upper.Contains("WIDESHOT");
                     var source = new SceneSourceConfig()
                     {
                         VideoSourceId = video_source.Config.Id, 
                         Name = video_source.Config.Name,
-                        Type = is_widescot ? SceneSourceType.WideshotPlan : SceneSourceType.ClosePlan,
+                        Type = is_wideshot ? SceneSourceType.WideshotPlan : SceneSourceType.ClosePlan,
                     };
                     source.Id = id_provider.GenerateId(source);
                     Config.Sources.Add(source);
