@@ -151,7 +151,7 @@ namespace VisualRadioPlugin.Drivers
                 try
                 {
 					var bytes_read = socket.EndReceive(ar);
-                    // If no data was recieved, the connection is probably dead
+                    // If no data was received, the connection is probably dead
                     if (bytes_read == 0)
                     {
                         try
@@ -266,11 +266,11 @@ namespace VisualRadioPlugin.Drivers
             }
 
             var exceptions = new List<Exception>();
-            foreach (var adder in host_entry.AddressList)
+            foreach (var address in host_entry.AddressList)
             {
                 try
                 {
-					var socket = BuildSocketAndConnect(adder, _port, _protocol);
+					var socket = BuildSocketAndConnect(address, _port, _protocol);
                     if (socket != null)
                     {
                         return socket;

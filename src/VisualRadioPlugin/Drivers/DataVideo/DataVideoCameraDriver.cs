@@ -32,9 +32,9 @@ namespace VisualRadioPlugin.Drivers.DataVideo {
             }
 
             int pan = ((result.Bytes[2] & 0x0F) << 16) + ((result.Bytes[3] & 0x0F) << 12) + ((result.Bytes[4] & 0x0F) << 8) + ((result.Bytes[5] & 0x0F) << 4) + (result.Bytes[6] & 0x0F);
-            int tlt = ((result.Bytes[7] & 0x0F) << 12) + ((result.Bytes[8] & 0x0F) << 8) + ((result.Bytes[9] & 0x0F) << 4) + (result.Bytes[10] & 0x0F);
+            int tilt = ((result.Bytes[7] & 0x0F) << 12) + ((result.Bytes[8] & 0x0F) << 8) + ((result.Bytes[9] & 0x0F) << 4) + (result.Bytes[10] & 0x0F);
 
-            return new Tuple<int, int>(pan, tlt);
+            return new Tuple<int, int>(pan, tilt);
         }
 
         protected override ViscaPacket PrepareSetPanTiltPacket(ViscaCameraPreset preset) => SonyPacketHelper.PrepareSetPanTiltPacket(

@@ -43,7 +43,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
 		/// <summary>
 		/// Бекгроунд задача
 		/// </summary>
-		private Task _backGroundTask;
+		private Task _backgroundTask;
 
 		public EmulationLocalCameraState(IReadOnlyDictionary<CameraEngineType, EngineValue> engine_values)
 		{
@@ -57,14 +57,14 @@ namespace VisualRadioPlugin.Drivers.Emulation
 		/// </summary>
 		public Task StartAsync()
 		{
-			if (_backGroundTask == null)
+			if (_backgroundTask == null)
 			{
-				_backGroundTask = ChangeInnerStateTask(50, _stopTokenSource.Token);
+				_backgroundTask = ChangeInnerStateTask(50, _stopTokenSource.Token);
 			}
 
-			if (_backGroundTask.IsCompleted)
+			if (_backgroundTask.IsCompleted)
 			{
-				return _backGroundTask;
+				return _backgroundTask;
 			}
 
 			return Task.CompletedTask;
@@ -75,7 +75,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
 		/// </summary>
 		public async Task StopAsync(CancellationToken token)
 		{
-			if (_backGroundTask == null)
+			if (_backgroundTask == null)
 			{
 				return;
 			}
@@ -86,7 +86,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
 			}
 			finally
 			{
-				await Task.WhenAny(_backGroundTask, Task.Delay(Timeout.Infinite, token));
+				await Task.WhenAny(_backgroundTask, Task.Delay(Timeout.Infinite, token));
 			}
 		}
 		

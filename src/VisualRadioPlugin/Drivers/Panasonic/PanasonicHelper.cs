@@ -579,14 +579,14 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 
         public static CameraWhiteBalanceType ToCameraWhiteBalanceType(this PanasonicCameraDriver.CameraType camera_type, string value)
         {
-            var is_26260 = camera_type == PanasonicCameraDriver.CameraType.AwHe40Series || camera_type == PanasonicCameraDriver.CameraType.AwHe42Series
+            var is_he40_he42_or_ue70 = camera_type == PanasonicCameraDriver.CameraType.AwHe40Series || camera_type == PanasonicCameraDriver.CameraType.AwHe42Series
                 || camera_type == PanasonicCameraDriver.CameraType.AwUe70Series;
 
             var result = CameraWhiteBalanceType.Auto;
             switch (value)
             {
                 case "1":
-                    if (is_26260)
+                    if (is_he40_he42_or_ue70)
                     {
                         result = CameraWhiteBalanceType.Manual;
                     }
@@ -597,7 +597,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
                     break;
 
                 case "3":
-                    if (!is_26260)
+                    if (!is_he40_he42_or_ue70)
                     {
                         result = CameraWhiteBalanceType.Manual;
                     }
@@ -620,11 +620,11 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 
         public static string WhiteBalanceToStringValue(this PanasonicCameraDriver.CameraType camera_type, CameraWhiteBalanceType mode)
         {
-            var is_26260 = camera_type == PanasonicCameraDriver.CameraType.AwHe40Series || camera_type == PanasonicCameraDriver.CameraType.AwHe42Series
+            var supports_indoor_outdoor = camera_type == PanasonicCameraDriver.CameraType.AwHe40Series || camera_type == PanasonicCameraDriver.CameraType.AwHe42Series
                             || camera_type == PanasonicCameraDriver.CameraType.AwUe70Series || camera_type == PanasonicCameraDriver.CameraType.AwUe20Series
                             || camera_type == PanasonicCameraDriver.CameraType.AwUe80Series;
 
-            var is_uekr = camera_type == PanasonicCameraDriver.CameraType.AwHe40Series || camera_type == PanasonicCameraDriver.CameraType.AwHe42Series
+            var supports_color_temperature = camera_type == PanasonicCameraDriver.CameraType.AwHe40Series || camera_type == PanasonicCameraDriver.CameraType.AwHe42Series
                           || camera_type == PanasonicCameraDriver.CameraType.AwUe70Series || camera_type == PanasonicCameraDriver.CameraType.AwUe80Series;
 
             switch (mode)
@@ -634,11 +634,11 @@ namespace VisualRadioPlugin.Drivers.Panasonic
                 case CameraWhiteBalanceType.Manual:
                     return "2";
                 case CameraWhiteBalanceType.Indoor:
-                    return is_26260 ? "4" : "2";
+                    return supports_indoor_outdoor ? "4" : "2";
                 case CameraWhiteBalanceType.Outdoor:
-                    return is_26260 ? "5" : "2";
+                    return supports_indoor_outdoor ? "5" : "2";
                 case CameraWhiteBalanceType.ColorTemperature:
-                    return is_uekr ? "9" : "2";
+                    return supports_color_temperature ? "9" : "2";
                 default:
                     throw new ArgumentOutOfRangeException("mode", mode, null);
             }
