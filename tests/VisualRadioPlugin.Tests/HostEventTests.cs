@@ -180,7 +180,7 @@ namespace VisualRadioPlugin.Tests
             connection.Subscribe("ASK_NOTIFY", null, null);
             try
             {
-                CallPrivate(_listener, "OnXPlayerTimerNotifyTick", null, EventArgs.Empty);   // the 10 s timer's tick
+                CallPrivate(_listener, "OnPlayerNotifyTimerTick", null, EventArgs.Empty);   // the 10 s timer's tick
 
                 Assert.True(player.Received.TryTake(out var ask, 2000));
                 Assert.Equal(("ASK_NOTIFY", ExternalListenerComponent.EVENT_END_POINT_NAME, PLAYER), (ask.Type, ask.Sender, ask.Receiver));

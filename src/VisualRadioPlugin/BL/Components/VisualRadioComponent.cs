@@ -64,8 +64,7 @@ namespace VisualRadioPlugin.BL.Components
                         StateComponent.SceneState.PodCastEnabled = false;
                 }
 
-                var result = new PublishWindowService(videoEditorAdapter, PodCastStart, PodCastStop);
-                return result;
+                return new PublishWindowService(videoEditorAdapter, PodCastStart, PodCastStop);
             });
         }
 

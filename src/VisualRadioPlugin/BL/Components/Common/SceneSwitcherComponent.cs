@@ -38,7 +38,7 @@ namespace VisualRadioPlugin.BL.Components.Common
 
 		private void OnChangeSceneRequestCommonEvent( ChangeSceneRequestCommonEvent evt )
 		{
-			var scene_full_config = _configRepository.GetSceneFullConfig( evt.SceneID );
+			var scene_full_config = _configRepository.GetSceneFullConfig( evt.SceneId );
 			if ( scene_full_config == null )
 				return;
 

@@ -4,19 +4,19 @@ namespace VisualRadioPlugin.BL.Components.Common.Events
 {
     public class ChangeSceneRequestCommonEvent : BaseLocalEvent
     {
-        public int SceneID { get; }
+        public int SceneId { get; }
         public bool ForceMixerAction { get; }
 
         public ChangeSceneRequestCommonEvent(object sender, System.Guid guid, int scene_id, bool force_mixer_action) 
             : base(sender, LocalEventType.Request, guid)
         {
-            SceneID = scene_id;
+            SceneId = scene_id;
             ForceMixerAction = force_mixer_action;
         }
 
         public override string GetDescription()
         {
-            return $"{nameof(ChangeSceneRequestCommonEvent)} - {SceneID}, force mixer action: {ForceMixerAction}";
+            return $"{nameof(ChangeSceneRequestCommonEvent)} - {SceneId}, force mixer action: {ForceMixerAction}";
         }
     }
 }

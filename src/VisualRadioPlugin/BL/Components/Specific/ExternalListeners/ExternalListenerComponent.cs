@@ -41,7 +41,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners
                                                            notify_player_djin_subscriber };
 
             _playerNotifyTimer = new Timer(10000) {AutoReset = true};
-            _playerNotifyTimer.Elapsed += OnXPlayerTimerNotifyTick;
+            _playerNotifyTimer.Elapsed += OnPlayerNotifyTimerTick;
             _playerNotifyTimer.Start();
 
             _eventSubscription = Solrovan.Events.EventManager.Connect(this, "MAIN_THREAD");
@@ -75,7 +75,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners
         }
 
 
-        private void OnXPlayerTimerNotifyTick(object sender, System.EventArgs e)
+        private void OnPlayerNotifyTimerTick(object sender, System.EventArgs e)
         {
             var player1_address = _configRepository.CachedConfig?.Player1Id;
             if (!string.IsNullOrEmpty(player1_address))
@@ -101,7 +101,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners
             evt.SetValue("NOTIFY_MS", 20000);
             evt.SetValue("NOTIFY_DIRECT", 1);
 
-            // заказываем прлеру "уведомлять"
+            // заказываем плееру "уведомлять"
             Solrovan.Events.EventManager.FireEvent(evt);
         }
 

@@ -129,8 +129,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 
 		public static BaseCameraDriver BuildViewModelCameraDriver(DeviceConfig device_config)
 		{
-			var driver = Build(device_config, TimeSpan.FromSeconds(2.5), TimeSpan.Zero);
-			return driver;
+			return Build(device_config, TimeSpan.FromSeconds(2.5), TimeSpan.Zero);
 		}
 	}
 }

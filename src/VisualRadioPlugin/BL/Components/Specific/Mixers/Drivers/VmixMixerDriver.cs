@@ -24,9 +24,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                 return null;
 
             var source_config = mixer_config.SourceConfigs.FirstOrDefault(x => x.SpecificConfig.Number == input_number);
-            var id = source_config?.Config.Id;
-
-            return id;
+            return source_config?.Config.Id;
         }
 
         public static async Task<bool> SetActiveSourceRequest(HttpClient client, string vmix_uri, MixerConfig mixer_config, int video_source_id, int? specific_overlay, SourceTransition transition, int transition_duration)
@@ -35,22 +33,19 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
             if (source == null)
                 return false;
 
-            var result = await ActiveInputAsync(client, vmix_uri, source.Name, specific_overlay, transition, transition_duration);
-            return result;
+            return await ActiveInputAsync(client, vmix_uri, source.Name, specific_overlay, transition, transition_duration);
         }
 
         public static async Task<bool> SetStreamModeAsync(HttpClient client, string vmix_uri, bool mode)
         {
             string function_name = mode ? "StartStreaming" : "StopStreaming";
-            var result = await SendFunctionAsync(client, vmix_uri, function_name);
-            return result;
+            return await SendFunctionAsync(client, vmix_uri, function_name);
         }
 
         public static async Task<bool> SetRecModeAsync(HttpClient client, string vmix_uri, bool mode)
         {
             string function_name = mode ? "StartRecording" : "StopRecording";
-            var result = await SendFunctionAsync(client, vmix_uri, function_name);
-            return result;
+            return await SendFunctionAsync(client, vmix_uri, function_name);
         }
 
         public static async Task<bool> SetSceneGraphicsAsync(HttpClient client, string vmix_uri, MixerConfig mixer_config, IReadOnlyList<VmixInputShowConfig> configs, bool mode)
@@ -88,14 +83,12 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                 }
 
                 await Task.Delay(100);
-                var active_result = await ActiveInputAsync(client, vmix_uri, source_config.Name, overlay, SourceTransition.Cut, 0);
-                return active_result;
+                return await ActiveInputAsync(client, vmix_uri, source_config.Name, overlay, SourceTransition.Cut, 0);
             }
             else
             {
                 var function_name = $"OverlayInput{overlay}Off";
-                var result = await SendFunctionAsync(client, vmix_uri, function_name);
-                return result;
+                return await SendFunctionAsync(client, vmix_uri, function_name);
             }
         }
 
@@ -259,9 +252,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
 
                     var root = XDocument.Parse(response_content).Root;
                     var active_node = root?.Element("active");
-                    var result = active_node?.Value;
-
-                    return result;
+                    return active_node?.Value;
                 }
             }
             catch
@@ -285,8 +276,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                     case SourceTransition.Cut:
                         var function_name = "CutDirect";
                         var url_request = vmix_uri + "/api/?function=" + function_name + "&input=" + Uri.EscapeDataString(input_name);
-                        var result = await HttpGetAsync(client, url_request);
-                        return result;
+                        return await HttpGetAsync(client, url_request);
 
                     case var _ when transition != SourceTransition.Cut && transition <= SourceTransition.VerticalSlideReverse:
                         var set_transition_effect_url_request = $"{vmix_uri}/api/?function=SetTransitionEffect1&value={transition}";
@@ -305,8 +295,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                             return false;
 
                         var transition_url_request = vmix_uri + "/api/?function=Transition1";
-                        var transition_result = await HttpGetAsync(client, transition_url_request);
-                        return transition_result;
+                        return await HttpGetAsync(client, transition_url_request);
 
                     default:
                         return false;
@@ -342,8 +331,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
         /// <param name="request_function">Список функций для выполнения. Формат запроса Function&Param1=X&Param2=Y&Param3=Z. Например: "OverlayInput1In&value=4".</param>
         public static string BuildGetRequestString(string vmix_uri, string request_function)
         {
-            var result = vmix_uri + "/api/?function=" + request_function;
-            return result;
+            return vmix_uri + "/api/?function=" + request_function;
         }
 
         /// <summary>
@@ -356,8 +344,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
             try
             {
                 var request_string = BuildGetRequestString(vmix_uri, request_function);
-                var result = await HttpGetAsync(client, request_string);
-                return result;
+                return await HttpGetAsync(client, request_string);
             }
             catch
             {

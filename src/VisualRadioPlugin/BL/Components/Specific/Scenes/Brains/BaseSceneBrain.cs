@@ -333,11 +333,11 @@ namespace VisualRadioPlugin.BL.Components.Specific.Scenes.Brains
             {
                 if (State.ActiveSourceId != null)
                 {
-                    var maxer_param = TryBuildActiveSourceParams(State.ActiveSourceId.Value);
-                    if (maxer_param != null)
+                    var mixer_param = TryBuildActiveSourceParams(State.ActiveSourceId.Value);
+                    if (mixer_param != null)
                     {
                         var mixer_evt = new MixerActionEvent(this, LocalEventType.Request, guid,
-                            MixerActionType.SetActiveSource, maxer_param);
+                            MixerActionType.SetActiveSource, mixer_param);
                         _eventManager.FireEvent(mixer_evt);
                     }
                 }

@@ -80,32 +80,28 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
 
         private static ILocalEvent BuildSetSceneEvent(ActivateSceneSimpleActionParams action_params)
         {
-            ILocalEvent act_event = new ChangeSceneRequestCommonEvent(null, Guid.NewGuid(), action_params.SceneId, true);
-            return act_event;
+            return new ChangeSceneRequestCommonEvent(null, Guid.NewGuid(), action_params.SceneId, true);
         }
 
         private static ILocalEvent BuildSetAutoModeEvent(SetModeSimpleActionParams action_params)
         {
             const string state_key = "AutoMode";
             var state_value = action_params.Mode == ModeAction.On;
-            ILocalEvent act_event = new SceneStateChangeEvent(null, LocalEventType.Request, Guid.NewGuid(), state_key, state_value);
-            return act_event;
+            return new SceneStateChangeEvent(null, LocalEventType.Request, Guid.NewGuid(), state_key, state_value);
         }
 
         private static ILocalEvent BuildSetGraphicsModeEvent(SetModeSimpleActionParams action_params)
         {
             const string state_key = "ShowGraphicsMode";
             var state_value = action_params.Mode == ModeAction.On;
-            ILocalEvent act_event = new SceneStateChangeEvent(null, LocalEventType.Request, Guid.NewGuid(), state_key, state_value);
-            return act_event;
+            return new SceneStateChangeEvent(null, LocalEventType.Request, Guid.NewGuid(), state_key, state_value);
         }
 
         private static ILocalEvent BuildSetLowerThirdModeEvent(SetModeSimpleActionParams action_params)
         {
             const string state_key = "ShowLowerThirdMode";
             var state_value = action_params.Mode == ModeAction.On;
-            ILocalEvent act_event = new SceneStateChangeEvent(null, LocalEventType.Request, Guid.NewGuid(), state_key, state_value);
-            return act_event;
+            return new SceneStateChangeEvent(null, LocalEventType.Request, Guid.NewGuid(), state_key, state_value);
         }
 
         private static ILocalEvent BuildSetStreamModeEvent(MixerConfig mixer_config, SetModeSimpleActionParams action_params)
@@ -131,8 +127,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
             var custom_command_uri = PlaceholderProcessor.ProcessRegularAttributeText(action_params.CommandUri,
                 state_params.CurrentElem, state_params.NextElem);
             var cmd_params = new SendCustomVmixCommandParams(mixer_config, custom_command_uri);
-            ILocalEvent act_event = new MixerActionEvent(null, LocalEventType.Request, Guid.NewGuid(), MixerActionType.CustomCommand, cmd_params);
-            return act_event;
+            return new MixerActionEvent(null, LocalEventType.Request, Guid.NewGuid(), MixerActionType.CustomCommand, cmd_params);
         }
 
         private static ILocalEvent BuildPlayMixerSourceEvent(MixerConfig mixer_config, PlayMixerSourceSimpleActionParams action_params)
@@ -147,8 +142,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
 
         private static ILocalEvent BuildActivateDevicePresetEvent(ActivateDevicePresetSimpleActionParams action_params)
         {
-            ILocalEvent act_event = new DeviceSetPresetEvent(null, LocalEventType.Request, Guid.NewGuid(), action_params.DeviceId, action_params.PresetId);
-            return act_event;
+            return new DeviceSetPresetEvent(null, LocalEventType.Request, Guid.NewGuid(), action_params.DeviceId, action_params.PresetId);
         }
 
         private static ILocalEvent BuildPlayMixerSourceWithTextsEvent(MixerConfig mixer_config, PlayMixerSourceWithTextsSimpleActionParams action_params,
