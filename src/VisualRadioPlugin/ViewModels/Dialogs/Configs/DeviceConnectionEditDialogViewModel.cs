@@ -26,7 +26,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.Configs
         private bool _isConnectionInProgress;
         private CancellationTokenSource _cancellationTokenSource;
 
-        /// <inhertidoc />
+        /// <inheritdoc />
         public DeviceConnectionEditDialogViewModel(IEnumerable<DeviceConfig> device_configs, DeviceConfig model_config = null)
         {
             _existConnectionHashes = device_configs
