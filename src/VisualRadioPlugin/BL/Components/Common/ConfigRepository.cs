@@ -105,7 +105,7 @@ namespace VisualRadioPlugin.BL.Components.Common
                 var json = File.ReadAllText(config_path);
                 var config = JsonConvert.DeserializeObject<PluginConfig>(json);
 
-                if (config.ConfigVersion != "1")
+                if (config.ConfigVersion != PluginConfig.CONFIG_VERSION)
                     return new PluginConfig();
 
                 AfterLoadPluginConfig(config);
@@ -124,7 +124,7 @@ namespace VisualRadioPlugin.BL.Components.Common
             {
                 PreSavePluginConfig(config);
 
-                config.ConfigVersion = "1";
+                config.ConfigVersion = PluginConfig.CONFIG_VERSION;
                 var json = JsonConvert.SerializeObject(config);
 
                 File.WriteAllText(GetConfigFilePath(), json);
