@@ -74,7 +74,7 @@ namespace VisualRadioPlugin.Drivers.Canon {
                 case 0x15:
                     return "F1.8";
                 default:
-                    return "n/a";
+                    return CameraState.NOT_APPLICABLE;
             }
         }
 
@@ -123,13 +123,13 @@ namespace VisualRadioPlugin.Drivers.Canon {
                 case 0x15:
                     return "1/2000";
                 default:
-                    return "n/a";
+                    return CameraState.NOT_APPLICABLE;
             }
         }
 
         protected override string GainValueToString(int value) {
             if ((0 > value) || (value > 12)) {
-                return "n/a";
+                return CameraState.NOT_APPLICABLE;
             }
 
             return (value * 3) + "dB";

@@ -36,7 +36,7 @@ namespace VisualRadioPlugin.Drivers.Emulation
         private readonly EmulationLocalCameraState _cameraState;
         private readonly string _name;
 
-        private static EngineValue DefaultEngineValue => new EngineValue(0, 10000, 5000, 1);
+        private static EngineValue DefaultEngineValue => new EngineValue(0, 10000, EmulationLocalCameraState.DEFAULT_VALUE, 1);
 
         public EmulationCameraDriver(DeviceConfig config, Solrovan.Sys.IDebugLog logger, int request_timeout_ms, TimeSpan update_state_timeout, TimeSpan keep_alive_timeout)
             : base(config, logger, request_timeout_ms, update_state_timeout, keep_alive_timeout, _engineValues)
@@ -47,10 +47,9 @@ namespace VisualRadioPlugin.Drivers.Emulation
 
         protected override Task ExecuteCheckConnectionAsync(CancellationToken token)
         {
-            if (_name == "test_bad_connection")
+            if (_name == EmulationLocalCameraState.TEST_BAD_CONNECTION)
             {
-                var test_bad_connection_exception = new BusinessException("test_bad_connection");
-                return Task.FromException(test_bad_connection_exception);
+                return Task.FromException(new BusinessException(EmulationLocalCameraState.TEST_BAD_CONNECTION));
             }
 
             return ExecuteUpdateStateAsync(token);

@@ -246,7 +246,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 			if (State.PanasonicShutterMode == CameraShutterType.Auto)
 			{
 				if (value == 0)
-					return "n/a";
+					return CameraState.NOT_APPLICABLE;
 
 				var hz = PanasonicHelper.ShutterSyncroHz(value, _cameraType, _frequencyMode);
 				return $"{hz:F1}Hz";
@@ -256,7 +256,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
 				return "Close";
 
 			var denominator = PanasonicHelper.ShutterStepDenominator(value, _cameraType, _frequencyMode);
-			return denominator != 0 ? $"1/{denominator}" : "n/a";
+			return denominator != 0 ? $"1/{denominator}" : CameraState.NOT_APPLICABLE;
 		}
 
 		protected override string GainValueToString(int value)

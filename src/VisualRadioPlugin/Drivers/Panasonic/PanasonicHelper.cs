@@ -570,7 +570,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
             }
             else if (value < MIN_GAIN_VALUE || value > camera_type.GetMaxGain())
             {
-                return "n/a";
+                return CameraState.NOT_APPLICABLE;
             }
 
             // -8: 8 ~ 56 -> 0 ~ 48
@@ -733,7 +733,7 @@ namespace VisualRadioPlugin.Drivers.Panasonic
                 case PanasonicCameraDriver.CameraType.AwUe80Series:
                     return string.Format("{0}K", value);
                 default:
-                    return "n/a";
+                    return CameraState.NOT_APPLICABLE;
             }
         }
 

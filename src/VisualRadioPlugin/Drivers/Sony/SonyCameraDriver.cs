@@ -20,7 +20,7 @@ namespace VisualRadioPlugin.Drivers.Sony
                 var bytes = packet?.Bytes;
                 if (bytes == null || bytes.Count < 10)
                 {
-                    Info = "n/a";
+                    Info = CameraState.NOT_APPLICABLE;
                     return;
                 }
 

@@ -52,7 +52,7 @@ namespace VisualRadioPlugin.Drivers.TeleView
 				14 => "1/4000",
 				15 => "1/6000",
 				16 => "1/10000",
-				_ => "n/a"
+				_ => CameraState.NOT_APPLICABLE
 			};
 
 		protected override string IrisValueToString(int value)
@@ -71,7 +71,7 @@ namespace VisualRadioPlugin.Drivers.TeleView
 				10 => "F2.4",
 				11 => "F2.0",
 				12 => "F1.8",
-				_ => "n/a"
+				_ => CameraState.NOT_APPLICABLE
 			};
 
 		protected override async Task ExecuteApplyPresetAsync(BaseCameraPreset base_preset, CancellationToken token)

@@ -192,7 +192,7 @@ namespace VisualRadioPlugin.Drivers.Visca
                 15 => "F2.4",
                 16 => "F2.0",
                 17 => "F1.8",
-                _ => "n/a",
+                _ => CameraState.NOT_APPLICABLE,
             };
         }
 
@@ -221,18 +221,18 @@ namespace VisualRadioPlugin.Drivers.Visca
                 19 => "1/4000",
                 20 => "1/6000",
                 21 => "1/10000",
-                _ => "n/a"
+                _ => CameraState.NOT_APPLICABLE
             };
         }
 
         protected override string GainValueToString(int value)
         {
-            return 0 <= value && value <= 12 ? $"{value * 3 - 3}dB" : "n/a";
+            return 0 <= value && value <= 12 ? $"{value * 3 - 3}dB" : CameraState.NOT_APPLICABLE;
         }
 
         protected override string ColorTempValueToString(int value)
         {
-            return 0 <= value && value <= 55 ? $"{value * 100 + 2500}K" : "n/a";
+            return 0 <= value && value <= 55 ? $"{value * 100 + 2500}K" : CameraState.NOT_APPLICABLE;
         }
 
         #region Advanced

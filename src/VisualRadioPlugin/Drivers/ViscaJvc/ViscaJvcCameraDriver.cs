@@ -267,7 +267,7 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
 				case 12: return "F2.0";
 				case 13: return "F1.6";
 				default:
-					return "n/a";
+					return CameraState.NOT_APPLICABLE;
 			}
 		}
 
@@ -295,7 +295,7 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
 				case 17: return "1/6000";
 				case 18: return "1/10000";
 				default:
-					return "n/a";
+					return CameraState.NOT_APPLICABLE;
 			}
 		}
 
@@ -317,13 +317,13 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
 				case 11: return "42dB";
 				case 12: return "48dB";
 				default:
-					return "n/a";
+					return CameraState.NOT_APPLICABLE;
 			}
 		}
 
 		protected override string ColorTempValueToString(int value)
 		{
-			//base может возвращать "n/a", здесь явно null (без подтверждения не следует использовать у JVC)
+			//base может возвращать CameraState.NOT_APPLICABLE, здесь явно null (без подтверждения не следует использовать у JVC)
 			return null;
 		}
 
