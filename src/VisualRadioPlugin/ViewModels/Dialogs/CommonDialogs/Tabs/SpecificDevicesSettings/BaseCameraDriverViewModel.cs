@@ -398,7 +398,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
             }
         }
 
-        private string _irisValue = "Auto";
+        private string _irisValue = CameraState.AUTO_LABEL;
 
         public string IrisValue
         {
@@ -411,7 +411,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
             }
         }
 
-        private string _shutterValue = "Auto";
+        private string _shutterValue = CameraState.AUTO_LABEL;
 
         public string ShutterValue
         {
@@ -425,7 +425,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
         }
 
 
-        private string _gainValue = "Auto";
+        private string _gainValue = CameraState.AUTO_LABEL;
 
         public string GainValue
         {
@@ -452,7 +452,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
             }
         }
 
-        private string _whiteBalanceValue = "Auto";
+        private string _whiteBalanceValue = CameraState.AUTO_LABEL;
 
         public string WhiteBalanceValue
         {
@@ -575,7 +575,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
                     WhiteBalanceValue = WhiteBalanceType.ToString("G");
                     break;
                 case CameraWhiteBalanceType.ColorTemperature:
-                    WhiteBalanceValue = CameraDriver.GetCustomValue(CameraEngineType.ColorTempValue, state.ColorTempValue) ?? "n/a";
+                    WhiteBalanceValue = CameraDriver.GetCustomValue(CameraEngineType.ColorTempValue, state.ColorTempValue) ?? CameraState.NOT_APPLICABLE;
                     break;
                 case CameraWhiteBalanceType.Manual:
                     WhiteBalanceValue = WhiteBalanceType.ToString("G");

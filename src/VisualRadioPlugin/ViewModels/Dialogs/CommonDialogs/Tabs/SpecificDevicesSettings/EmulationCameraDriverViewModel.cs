@@ -52,7 +52,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
             }
         }
 
-        private string _focusValue = "Auto";
+        private string _focusValue = CameraState.AUTO_LABEL;
         public string FocusValue
         {
             get => _focusValue;
@@ -75,7 +75,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
             ZoomValue = CameraDriver.GetCustomValue(CameraEngineType.ZoomValue, state.ZoomValue);
 
             FocusValue = IsFocusAutoMode
-                ? "Auto"
+                ? CameraState.AUTO_LABEL
                 : CameraDriver.GetCustomValue(CameraEngineType.FocusValue, state.FocusValue);
         }
 

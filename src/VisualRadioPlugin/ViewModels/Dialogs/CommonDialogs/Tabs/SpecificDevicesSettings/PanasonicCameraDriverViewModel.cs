@@ -163,9 +163,9 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
                 IsGainAutoMode = true;
                 GainToggleText = Resources.Auto;
 
-                IrisValue = "Auto";
-                ShutterValue = "Auto";
-                GainValue = "Auto";
+                IrisValue = CameraState.AUTO_LABEL;
+                ShutterValue = CameraState.AUTO_LABEL;
+                GainValue = CameraState.AUTO_LABEL;
 
                 return;
             }
@@ -177,8 +177,8 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
                 IrisToggleText = Resources.Auto;
                 ShutterToggleText = Resources.Auto;
 
-                IrisValue = "Auto";
-                ShutterValue = "Auto";
+                IrisValue = CameraState.AUTO_LABEL;
+                ShutterValue = CameraState.AUTO_LABEL;
             }
             else
             {
@@ -197,7 +197,7 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
             IsGainAutoMode = state.PanasonicGainMode == CameraGainType.Auto;
             GainToggleText = IsGainAutoMode ? Resources.Auto : Resources.Manual;
             GainValue = IsGainAutoMode
-                ? "Auto"
+                ? CameraState.AUTO_LABEL
                 : CameraDriver.GetCustomValue(CameraEngineType.GainValue, state.GainValue);
         }
 

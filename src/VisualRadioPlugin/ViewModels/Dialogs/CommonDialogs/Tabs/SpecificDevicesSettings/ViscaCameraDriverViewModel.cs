@@ -59,9 +59,9 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
                 IsIrisPriorityMode = false;
                 IsShutterPriorityMode = false;
                 IsManualMode = false;
-                IrisValue = "Auto";
-                ShutterValue = "Auto";
-                GainValue = "Auto";
+                IrisValue = CameraState.AUTO_LABEL;
+                ShutterValue = CameraState.AUTO_LABEL;
+                GainValue = CameraState.AUTO_LABEL;
 
                 return;
             }
@@ -73,8 +73,8 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
                 IsManualMode = false;
 
                 IrisValue = CameraDriver.GetCustomValue(CameraEngineType.IrisValue, state.IrisValue);
-                ShutterValue = "Auto";
-                GainValue = "Auto";
+                ShutterValue = CameraState.AUTO_LABEL;
+                GainValue = CameraState.AUTO_LABEL;
             }
 
             if (state.ExposureMode == CameraExposureMode.ShutterPriority)
@@ -83,9 +83,9 @@ namespace VisualRadioPlugin.ViewModels.Dialogs.CommonDialogs.Tabs.SpecificDevice
                 IsShutterPriorityMode = true;
                 IsManualMode = false;
 
-                IrisValue = "Auto";
+                IrisValue = CameraState.AUTO_LABEL;
                 ShutterValue = CameraDriver.GetCustomValue(CameraEngineType.ShutterValue, state.ShutterValue);
-                GainValue = "Auto";
+                GainValue = CameraState.AUTO_LABEL;
             }
 
             if (state.ExposureMode == CameraExposureMode.Manual)
