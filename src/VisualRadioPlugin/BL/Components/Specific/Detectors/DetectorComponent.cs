@@ -45,11 +45,11 @@ namespace VisualRadioPlugin.BL.Components.Specific.Detectors
 			if (_detectors is not { } detectors)
 				return;
 
-			foreach (var x in detectors)
+			foreach (var detector in detectors)
 			{
-				if (evt.DetectorStates.TryGetValue(x.Config.SignalDetectorPluginId, out var state))
+				if (evt.DetectorStates.TryGetValue(detector.Config.SignalDetectorPluginId, out var state))
 				{
-					x.ExternalDeviceIsActive = state;
+					detector.ExternalDeviceIsActive = state;
 				}
 			}
 		}

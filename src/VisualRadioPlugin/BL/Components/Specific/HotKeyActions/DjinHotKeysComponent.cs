@@ -54,7 +54,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.HotKeyActions
             return result;
         }
 
-        #region Implementations of IDjinEventManagerConnector
+        #region Implementations of ILocalEventSubscriber
         public override string LocalSubscriberName => "DjinHotKeysComponent";
         public override void OnLocalEvent(ILocalEvent incoming)
         {

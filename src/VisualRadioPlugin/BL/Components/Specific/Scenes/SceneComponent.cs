@@ -22,10 +22,10 @@ namespace VisualRadioPlugin.BL.Components.Specific.Scenes
             {
                 lock (_initLock)
                 {
-                    var st = SceneBrain?.GetTransientSceneState();
+                    var transient_state = SceneBrain?.GetTransientSceneState();
                     SceneBrain?.Dispose();
                     SceneBrain = SceneBrainBuilder.Build(EventManager, e.SceneFullConfig, e.SceneState);
-                    SceneBrain?.SetTransientSceneState(st, e.SceneFullConfig.IsAutoModeOnByDefault,
+                    SceneBrain?.SetTransientSceneState(transient_state, e.SceneFullConfig.IsAutoModeOnByDefault,
                         e.SceneFullConfig.IsShowGraphicsModeOnByDefault, e.SceneFullConfig.IsShowLowerThirdModeOnByDefault, e.ForceMixerAction);
                 }
             }

@@ -32,7 +32,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Devices.Utils
 					case CameraProtocolType.DataVideo:
 					case CameraProtocolType.Canon:
 					case CameraProtocolType.PtzOptics:
-						if (config.CameraId is <= 0 or > 7)
+						if (config.CameraId is <= 0 or > ViscaCameraDriver.CAMERA_MAX_ADDRESS)
 						{
 							PluginLog.LogWarning($"Invalid camera address: {config.CameraId}");
 							return null;

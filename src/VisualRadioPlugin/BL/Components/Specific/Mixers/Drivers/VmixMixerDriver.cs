@@ -61,8 +61,7 @@ namespace VisualRadioPlugin.BL.Components.Specific.Mixers.Drivers
                     continue;
 
                 var function_name = (mode ? $"OverlayInput{config.Overlay.Value}In" : $"OverlayInput{config.Overlay.Value}Out") + "&input=" + Uri.EscapeDataString(source_config.Name);
-                var sub_result = await SendFunctionAsync(client, vmix_uri, function_name);
-                result &= sub_result;
+                result &= await SendFunctionAsync(client, vmix_uri, function_name);
             }
             return result;
         }

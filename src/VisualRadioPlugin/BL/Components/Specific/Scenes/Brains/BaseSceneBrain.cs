@@ -598,9 +598,9 @@ namespace VisualRadioPlugin.BL.Components.Specific.Scenes.Brains
                     return;
                 }
 
-                var se = new SceneActionEvent(this, LocalEventType.Done, evt.Guid, SceneRequestActionType.ChangeActiveSource,
+                var scene_event = new SceneActionEvent(this, LocalEventType.Done, evt.Guid, SceneRequestActionType.ChangeActiveSource,
                     source.Id);
-                _eventManager.FireEvent(se);
+                _eventManager.FireEvent(scene_event);
             }
 
             void OnGetActiveSource(MixerActionEvent evt, GetActiveSourceParams evt_params)
@@ -621,8 +621,8 @@ namespace VisualRadioPlugin.BL.Components.Specific.Scenes.Brains
 
                 ForceSetStateActiveSourceId(source.Id);
 
-                var se = new SceneActionEvent(this, LocalEventType.Done, evt.Guid, SceneRequestActionType.ChangeActiveSource, State.ActiveSourceId);
-                _eventManager.FireEvent(se);
+                var scene_event = new SceneActionEvent(this, LocalEventType.Done, evt.Guid, SceneRequestActionType.ChangeActiveSource, State.ActiveSourceId);
+                _eventManager.FireEvent(scene_event);
             }
 
             void OnSetSceneGraphics(MixerActionEvent evt, SetSceneGraphicsParams evt_params)

@@ -97,8 +97,8 @@ namespace VisualRadioPlugin.BL.Components.Specific.ExternalListeners.DjinSubscri
             {
                 FireExecuteActionSequenceEvent(group.First());
 
-                foreach (var x in group)
-                    _waitingToStartActions.Remove(x);
+                foreach (var action in group)
+                    _waitingToStartActions.Remove(action);
             }
         }
 
