@@ -56,8 +56,8 @@ namespace VisualRadioPlugin.Drivers
 					if (Value <= Min)
 						break;
 
-					var another_result = Value - IncrementValue;
-					Value = another_result > Min ? another_result : Min;
+					var decremented = Value - IncrementValue;
+					Value = decremented > Min ? decremented : Min;
 					break;
 			}
 		}

@@ -54,13 +54,13 @@ namespace VisualRadioPlugin.Drivers.Panasonic
                 throw new ArgumentNullException(nameof(camera_state));
             }
 
-            var temp = camera_state.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            var lines = camera_state.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             var parameter_list = Enum.GetValues(typeof(PanasonicCameraParameterInfoType)).Cast<PanasonicCameraParameterInfoType>().Where(x => x != PanasonicCameraParameterInfoType.Undefined).ToList();
-            foreach (var t in temp)
+            foreach (var line in lines)
             {
                 for (var i = 0; i < parameter_list.Count; i++)
                 {
-                    if (TryParseParameterValue(t, parameter_list[i], out var value))
+                    if (TryParseParameterValue(line, parameter_list[i], out var value))
                     {
                         _parameterDictionary[parameter_list[i]] = value;
                         parameter_list.RemoveAt(i);
