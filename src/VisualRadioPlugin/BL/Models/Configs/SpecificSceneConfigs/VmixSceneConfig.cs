@@ -86,13 +86,13 @@ namespace VisualRadioPlugin.BL.Models.Configs.SpecificSceneConfigs
             var list = new List<VmixInputShowConfig>();
             foreach (var overlay in vmix_mixer_config.SpecificConfig.Overlays.OrderBy(x=>x))
             {
-                var input_number = SpecificConfig.GraphicConfigs
+                var video_source_id = SpecificConfig.GraphicConfigs
                     .FirstOrDefault(x => x.Overlay == overlay)
                     ?.VideoSourceId;
                 list.Add(new VmixInputShowConfig()
                 {
                     Overlay = overlay,
-                    VideoSourceId = input_number,
+                    VideoSourceId = video_source_id,
                 });
             }
 
