@@ -7,14 +7,14 @@ namespace VisualRadioPlugin.Styles
     {
         private void OnCbObjectCheckBoxChecked(object sender, RoutedEventArgs e)
         {
-            var vm = (ComboBox)sender;
-            vm.Text = "123 321 234";
+            var combo_box = (ComboBox)sender;
+            combo_box.Text = "123 321 234";
         }
 
         private void OnCbObjectsSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var vm = (ComboBox)sender;
-            vm.SelectedItem = null;
+            var combo_box = (ComboBox)sender;
+            combo_box.SelectedItem = null;
         }
     }
 }
