@@ -323,7 +323,7 @@ namespace VisualRadioPlugin.Drivers.ViscaJvc
 
 		protected override string ColorTempValueToString(int value)
 		{
-			//base может возвращать CameraState.NOT_APPLICABLE, здесь явно null (без подтверждения не следует использовать у JVC)
+			//base может возвращать "n/a", здесь явно null (без подтверждения не следует использовать у JVC)
 			return null;
 		}
 
